@@ -1,5 +1,3 @@
-using Model = GaldeNix.Model;
-
 namespace GaldeNix.Facade
 {
   /// <summary>

@@ -1,7 +1,6 @@
 using GaldeNix.action;
 using Infrastructure;
-using Model = GaldeNix.Model;
-using Settings =  GaldeNix.Model.Settings;
+using Settings =  Model.Settings;
 using System.Collections.Generic;
 
 namespace GaldeNix.Facade.Impl
@@ -43,8 +42,8 @@ namespace GaldeNix.Facade.Impl
     public Model.ResponseModel Logout()
     {
       Settings.SettingModel settings = _settingsBusiness.Load();
-      // Logout reuses the login action type, with reason "0" as its only parameter.
-      OperatorLogin logoutAction = new OperatorLogin()
+      // Logout sends the logout action, with reason "0" (active logout) as its only parameter.
+      OperatorLogout logoutAction = new OperatorLogout()
       {
         AppId = settings.AppID,
         BaseUrl = settings.BaseUrl

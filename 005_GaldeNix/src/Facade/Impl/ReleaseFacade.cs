@@ -1,6 +1,5 @@
 using GaldeNix.action;
-using Model = GaldeNix.Model;
-using GaldeNix.Model.Settings;
+using Model.Settings;
 using Infrastructure;
 using System.Collections.Generic;
 

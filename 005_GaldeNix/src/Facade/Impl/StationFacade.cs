@@ -1,6 +1,5 @@
 using GaldeNix.action;
-using Model = GaldeNix.Model;
-using Settings = GaldeNix.Model.Settings;
+using Settings = Model.Settings;
 using System.Collections.Generic;
 using Infrastructure;
 using System;

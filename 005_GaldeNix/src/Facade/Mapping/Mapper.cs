@@ -5,7 +5,6 @@ using GaldeNix.data.jobrelease;
 using GaldeNix.data.session;
 using System;
 using System.Collections.Generic;
-using Model = GaldeNix.Model;
 
 namespace GaldeNix.Facade.Mapping
 {

@@ -1,0 +1,9 @@
+namespace GaldeNix.data.session
+{
+    /// <summary>
+    /// Messages element
+    /// </summary>
+    public class SessionMessage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace GaldeNix.data.session
+{
+    /// <summary>
+    /// Operator element
+    /// </summary>
+    public class SessionOperator
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace GaldeNix.data.session
+{
+    /// <summary>
+    /// Station service element
+    /// </summary>
+    public class SessionStationService
+    {
+    }
+}
