@@ -156,12 +156,12 @@ namespace ObroTra.View
             // window's full width to 0, and the bottom pane rises by its own height.
             var rightPaneAnim = new DoubleAnimation(Application.Current.MainWindow.ActualWidth, 0.0, duration);
             Storyboard.SetTargetName(rightPaneAnim, pnlContentTransform.Name);
-            Storyboard.SetTargetProperty(rightPaneAnim, new PropertyPath(TranslateTransform.XProperty));
+            Storyboard.SetTargetProperty(rightPaneAnim, new PropertyPath("(0).(1)", UIElement.RenderTransformProperty, TranslateTransform.XProperty));
             parallelAnim.Children.Add(rightPaneAnim);
 
             var bottomPaneAnim = new DoubleAnimation(pnlBottom.Height, 0.0, duration);
             Storyboard.SetTargetName(bottomPaneAnim, pnlBottomTransform.Name);
-            Storyboard.SetTargetProperty(bottomPaneAnim, new PropertyPath(TranslateTransform.YProperty));
+            Storyboard.SetTargetProperty(bottomPaneAnim, new PropertyPath("(0).(1)", UIElement.RenderTransformProperty, TranslateTransform.YProperty));
             parallelAnim.Children.Add(bottomPaneAnim);
 
             parallelAnim.Begin(this);

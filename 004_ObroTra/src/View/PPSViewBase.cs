@@ -54,7 +54,7 @@ namespace ObroTra.View
                 Model.ResponseModel response = FacadeFactory.CreateInstance<IReleaseFacade>().GetReleaseSession(JobReleaseSessionID);
                 switch (response.Header.Status.Code)
                 {
-                    case StatusCodeEnum.SUCCESS:
+                    case StatusCodeEnum.OK:
 
                         documentList = response.Body.JobRelease.Job.Documents;
                         result = true;
@@ -79,8 +79,8 @@ namespace ObroTra.View
                             break;
                         }
                     case StatusCodeEnum.SERVER_ERROR:
-                    case StatusCodeEnum.SESSION_TIMEOUT:
-                    case StatusCodeEnum.INVALID_SESSION:
+                    case StatusCodeEnum.RELEASE_SESSION_EXPIRED:
+                    case StatusCodeEnum.OPERATOR_SESSION_EXPIRED:
                         //Handle the methods ShowTermsOfUse and ShowPrintSettings in cases when a Session was closed during the flow to release a job
                         ConfirmationViewModel confirmationViewModel = ViewModelSession.Get<ConfirmationViewModel>();
                         if (confirmationViewModel != null && confirmationViewModel.StartedPrinting)
@@ -312,11 +312,11 @@ namespace ObroTra.View
                     {
                         switch (FacadeFactory.CreateInstance<IStationFacade>().CheckStationStatus().Header.Status.Code)
                         {
-                            case StatusCodeEnum.STATION_NOT_READY:
-                            case StatusCodeEnum.NEW_STATION_NEED_DATA:
+                            case StatusCodeEnum.OPERATOR_SESSION_EXPIRED:
+                            case StatusCodeEnum.STATION_REQUIRES_ACTIVATION:
                                 ActualView = new StationLoginView();
                                 break;
-                            case StatusCodeEnum.TERMS_OF_USE_EXPIRED:
+                            case StatusCodeEnum.STATION_REQUIRES_ACTIVATION_CONFIRMATION:
                                 ActualView = new TermsOfUseView();
                                 break;
                             default:

@@ -120,7 +120,7 @@ namespace ObroTra.ViewModel
                         break;
                     // Terms of use must be accepted first. The storyboard is passed only when
                     // MainView is a MainWindow.
-                    case StatusCodeEnum.OBRAVO_AGREEMENT_REQUIRED:
+                    case StatusCodeEnum.STATION_REQUIRES_ACTIVATION_CONFIRMATION:
                         MainWindow mainWindow = PPSViewBase.MainView as MainWindow;
                         PPSViewBase.Navigate<TermsOfUseView>(mainWindow != null ? mainWindow.hideLoadMessageSB: null);
                         break;

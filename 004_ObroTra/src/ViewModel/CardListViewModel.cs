@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Model.DeviceManager;
 using Model.Enums;
-using Model.Interface;
 using Model.JobRelease;
-using Model.Ticket;
-using Model.Util;
 using ObroTra.Util;
 using ObroTra.View;
 using ObroTra.ViewModel.Controls;
 using Commons.Enums;
-using ObroTra.library;
 using System.Collections.ObjectModel;
 using Infrastructure;
-using Model.Exceptions;
 using Model.Settings;
 using System.Management;
 using DocumentHandler;
@@ -82,11 +76,11 @@ namespace ObroTra.ViewModel
             public int Compare(FileStatusEnum x, FileStatusEnum y)
             {
                 var orderSwitch = new Dictionary<FileStatusEnum, int>();
-                orderSwitch.Add(FileStatusEnum.Processed, 0);
-                orderSwitch.Add(FileStatusEnum.Processing, 1);
-                orderSwitch.Add(FileStatusEnum.Failed, 2);
-                orderSwitch.Add(FileStatusEnum.FailedToProcess, 3);
-                orderSwitch.Add(FileStatusEnum.Unprocessed, 4);
+                orderSwitch.Add(FileStatusEnum.RDY, 0);
+                orderSwitch.Add(FileStatusEnum.PRC, 1);
+                orderSwitch.Add(FileStatusEnum.FLT, 2);
+                orderSwitch.Add(FileStatusEnum.INV, 3);
+                orderSwitch.Add(FileStatusEnum.None, 4);
                 // Compare(Processed, Unprocessed) is 4 - 0 = 4, so Processed sorts after
                 // Unprocessed.
                 return orderSwitch[y] - orderSwitch[x];
@@ -275,7 +269,7 @@ namespace ObroTra.ViewModel
                 // A document without a working file counts as Unprocessed, matching the key used
                 // in UpdateDocList.
                 list.Add(new KeyValuePair<FileStatusEnum, BaseCardControlViewModel>(
-                    vm.DocumentModel.WorkingFile == null ? FileStatusEnum.Unprocessed : vm.DocumentModel.WorkingFile.Status, vm));
+                    vm.DocumentModel.WorkingFile == null ? FileStatusEnum.None : vm.DocumentModel.WorkingFile.Status, vm));
             }
 
             var comparer = new FileStatusComparer();
@@ -298,8 +292,8 @@ namespace ObroTra.ViewModel
             var currentPos = new Dictionary<Entry, IEnumerator<KeyValuePair<FileStatusEnum, BaseCardControlViewModel>>>();
 
             foreach (var @doc in docs
-                                 .Where(d => d.Status == DocumentStatusEnum.Valid)
-                                 .OrderBy(d => d.WorkingFile == null ? FileStatusEnum.Unprocessed : d.WorkingFile.Status,
+                                 .Where(d => d.Status == DocumentStatusEnum.Accepted)
+                                 .OrderBy(d => d.WorkingFile == null ? FileStatusEnum.None : d.WorkingFile.Status,
                                           new FileStatusComparer()))
             {
                 var entry = new Entry(@doc.Name, @doc.Size);

@@ -132,7 +132,7 @@ namespace ObroTra.ViewModel
                         break;
                     // Terms of use must be accepted first. The main window's storyboard is passed
                     // only when MainView is a MainWindow; otherwise null is passed.
-                    case StatusCodeEnum.OBRAVO_AGREEMENT_REQUIRED:
+                    case StatusCodeEnum.STATION_REQUIRES_ACTIVATION_CONFIRMATION:
                         MainWindow mainWindow = PPSViewBase.MainView as MainWindow;
                         PPSViewBase.Navigate<TermsOfUseView>(mainWindow != null ? mainWindow.hideLoadMessageSB: null);
                         break;

@@ -8,7 +8,6 @@ using ObroTra.Util;
 using ObroTra.View;
 using System.Windows.Interop;
 using ObroTra.ViewModel.Controls;
-using ObroTra.ViewModel.Util;
 using System.Windows.Media;
 
 namespace ObroTra.ViewModel

@@ -242,7 +242,7 @@ namespace ObroTra.ViewModel
 
                 foreach (var f in listFiles)
                 {
-                    if (f.Status != Model.Enums.DocumentStatusEnum.FAILED)
+                    if (f.Status != Model.Enums.DocumentStatusEnum.Denied)
                     {
                         // Checked before each card, so cancelling the loading screen stops card
                         // creation and returns to RequestView.
@@ -389,17 +389,17 @@ namespace ObroTra.ViewModel
                 case StatusCodeEnum.OK:
                     return true;
 
-                case StatusCodeEnum.AccessDenied:
+                case StatusCodeEnum.UNAUTHORIZED:
                     PPSViewBase.Navigate<StationLoginView>(null, false);
                     break;
 
-                case StatusCodeEnum.WrongOBRAVORelease:
+                case StatusCodeEnum.STATION_REQUIRES_ACTIVATION_CONFIRMATION:
                     PPSViewBase.Navigate<TermsOfUseView>(null, false);
                     break;
                                 
                 // Only the buttons are re-enabled here. The caller re-enables both the buttons and
                 // the code field when this returns false.
-                case StatusCodeEnum.InvalidReleaseCode:
+                case StatusCodeEnum.INVALID_REQUEST:
                     EnableButtons = true;
                     MainMessage = response.Header.Status.OptionalMessage;
                     if (UpdateScreenControls != null)

@@ -6,9 +6,7 @@ using System.Windows.Input;
 using Commons;
 using Commons.Utils;
 using Model;
-using Model.Entities;
 using Model.Enums;
-using Model.BusinessLogic;
 using ObroTra.Util;
 using ObroTra.View;
 using DocumentHandler.DownloadingHandler;
@@ -90,11 +88,11 @@ namespace ObroTra.ViewModel
                 string urlTOU = status.Body.Session.Directory.Tou;
                 switch(status.Header.Status.Code)
                 {
-                    case StatusCodeEnum.Success:
+                    case StatusCodeEnum.OK:
                         PPSViewBase.HideLoadingControl();
                         PPSViewBase.Navigate<RequestView>(null);
                         break;
-                    case StatusCodeEnum.TOU:
+                    case StatusCodeEnum.STATION_REQUIRES_ACTIVATION_CONFIRMATION:
                         // Agree and disagree stay disabled while the terms are fetched.
                         EnableButtons = false;
                         if (!string.IsNullOrEmpty(urlTOU))
@@ -219,13 +217,13 @@ namespace ObroTra.ViewModel
 
                 switch (status.Header.Status.Code)
                 {
-                    case StatusCodeEnum.Success:
+                    case StatusCodeEnum.OK:
                         PPSViewBase.Navigate<RequestView>(null);
                         break;
                     // StationDeleted and ExpiredSession leave the buttons disabled and lead only
                     // to login after the alert.
-                    case StatusCodeEnum.StationDeleted:
-                    case StatusCodeEnum.ExpiredSession:
+                    case StatusCodeEnum.STATION_REQUIRES_ACTIVATION:
+                    case StatusCodeEnum.OPERATOR_SESSION_EXPIRED:
                         VisibilityTermsOfUse = Visibility.Hidden;
                         WarningView wnd = PPSViewBase.ShowAlertMessage(new WarningViewModel() { ResponseHttp = status });
                         if(wnd != null)

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Text;
 using Commons.Utils;
 using Model;
-using ObroTra.Localize;
+using ObroTra.Util;
 
 namespace ObroTra.ViewModel
 {

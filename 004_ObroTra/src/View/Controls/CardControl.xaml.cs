@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 using ObroTra.ViewModel.Controls;
 using ObroTra.Util;
 using DocumentHandler.DocumentHandler.Printing;
-using DocumentHandler.DocumentHandler.Files;
 
 namespace ObroTra.View.Controls
 {

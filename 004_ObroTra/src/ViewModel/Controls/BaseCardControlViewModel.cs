@@ -372,7 +372,7 @@ namespace ObroTra.ViewModel.Controls
             {
                 // A selection is kept only for a supported file whose working file is Active.
                 // Otherwise it is cleared. SelectChanged fires even when the value did not change.
-                if (this.DocumentModel.IsSupported && this.DocumentModel.WorkingFile != null && this.DocumentModel.WorkingFile.Status == FileStatusEnum.Active)
+                if (this.DocumentModel.IsSupported && this.DocumentModel.WorkingFile != null && this.DocumentModel.WorkingFile.Status == FileStatusEnum.RDY)
                 {
                     this._selectable = true;
                     this._selected = new bool?(value);
@@ -503,7 +503,7 @@ namespace ObroTra.ViewModel.Controls
             // This sets the flag directly instead of going through the Selected setter, so no
             // SelectChanged fires mid-update. _selected keeps its old value, and a null value
             // reads as selected.
-            _selectable = DocumentModel.IsSupported && DocumentModel.WorkingFile != null && DocumentModel.WorkingFile.Status == FileStatusEnum.Active;
+            _selectable = DocumentModel.IsSupported && DocumentModel.WorkingFile != null && DocumentModel.WorkingFile.Status == FileStatusEnum.RDY;
             ActualThumb = _iconLoading;
             TextThumbLoading = ResourceUtil.FindResource("CardControl_loading");
             GetFilesFromRepository();
@@ -597,8 +597,8 @@ namespace ObroTra.ViewModel.Controls
                 // the handler is attached before enqueueing, so a quick completion is not missed.
                 switch (OriginalThumbFile.State)
                 {
-                    case DownloadState.Ok:
-                    case DownloadState.KO:
+                    case DownloadState.COMPLETE:
+                    case DownloadState.ERRORED:
                         dFile_DownloadFileStatusChanged(OriginalThumbFile);
                         break;
                     default:
@@ -618,8 +618,8 @@ namespace ObroTra.ViewModel.Controls
                 {
                     // Both end states count as finished. The thumbnail is read from the repository
                     // stream and the load-completed listeners are told.
-                    case DownloadState.Ok:
-                    case DownloadState.KO:
+                    case DownloadState.COMPLETE:
+                    case DownloadState.ERRORED:
                         TextThumbLoading = string.Empty;
                         stream = file.Repository.OpenRead(file);
                         ActualThumb = BitmapFrame.Create(stream);
@@ -732,6 +732,68 @@ namespace ObroTra.ViewModel.Controls
                     }
                     OnPropertyChanged(() => DocCost);
                 });
+            }
+        }
+
+        /// <summary>
+        /// The card's range or crop button (NameButton, ImageButton): selects this card and brings
+        /// its current file into the repository, as TriggerThumbnailDownload does for the
+        /// thumbnail. A document then opens the range screen through LoadfileOnCompleted, a photo
+        /// the crop screen through OpenCropPhoto.
+        /// </summary>
+        public ICommand ClickButton
+        {
+            get
+            {
+                return new RelayCommand(delegate
+                {
+                    ViewModelSession.Get<CardListViewModel>().SelectedItem = this;
+                    var document = this as DocumentCardControlViewModel;
+                    DownloadFileStatusChangeHandler completed = document != null
+                        ? new DownloadFileStatusChangeHandler(document.LoadfileOnCompleted)
+                        : new DownloadFileStatusChangeHandler(OpenCropPhoto);
+                    PPSViewBase.ChangeLoadingMessage("Loading...");
+                    PPSViewBase.StartLoadingProcess(delegate
+                    {
+                        // A file already downloaded is handled at once. Otherwise the handlers are
+                        // attached before enqueueing, each once however often the button is pressed.
+                        if (CurrentFile.State == DownloadState.COMPLETE)
+                        {
+                            completed(CurrentFile);
+                        }
+                        else
+                        {
+                            if (document != null)
+                            {
+                                CurrentFile.DownloadProgressChanged -= document.DownloadProgress;
+                                CurrentFile.DownloadProgressChanged += document.DownloadProgress;
+                            }
+                            CurrentFile.DownloadFileStatusChanged -= completed;
+                            CurrentFile.DownloadFileStatusChanged += completed;
+                            DownloadingModule.FileRepository.DownloadQueue.Enqueue(CurrentFile);
+                        }
+                    });
+                });
+            }
+        }
+
+        /// <summary>
+        /// Once the photo's current file is complete, opens the crop screen with the card's name
+        /// and image.
+        /// </summary>
+        private void OpenCropPhoto(IDownloadedFile file)
+        {
+            if (file.State == DownloadState.COMPLETE)
+            {
+                // The image is decoded from a copy, so the repository stream is closed at once, as
+                // CropPhotoViewModel.ClickRevert does.
+                var imageStream = new MemoryStream();
+                file.Repository.OpenRead(file);
+                file.FileStream.CopyTo(imageStream);
+                file.Repository.CloseStream(file);
+                PPSViewBase.HideLoadingControl();
+                ViewModelSession.Set(new CropPhotoViewModel { Name = Name, CurrentImageStream = imageStream });
+                PPSViewBase.Navigate<CropPhotoView>();
             }
         }
 

@@ -1,11 +1,9 @@
 using FileStreaming;
 using FileStreaming.Download;
-using FileStreaming.Download.gRPC;
-using FileStreaming.Download.Http;
 using FileStreaming.Repository;
-using FileStreaming.Repository.Filesystem;
 using Model;
 using Model.JobRelease;
+using Commons.Utils;
 using ObroTra.Util;
 using ObroTra.View;
 using System;
@@ -61,7 +59,7 @@ namespace ObroTra.ViewModel.Controls
             get
             {
                 // A missing working file is shown as still processing.
-                if (DocumentModel.WorkingFile == null || DocumentModel.WorkingFile.Status == Model.Enums.FileStatusEnum.PROCESSING)
+                if (DocumentModel.WorkingFile == null || DocumentModel.WorkingFile.Status == Model.Enums.FileStatusEnum.PRC)
                 {
                     return "Processing...";
                 }
@@ -190,7 +188,7 @@ namespace ObroTra.ViewModel.Controls
         {
             // Only a completed download opens the range view. Any other state changes nothing
             // here.
-            if (file.State == DownloadState.COMPLETED)
+            if (file.State == DownloadState.COMPLETE)
             {
                 View.PPSViewBase.ChangeLoadingMessage("Opening file...");
 
