@@ -304,7 +304,7 @@ namespace SettingsWinUI.ViewModel
                 return new RelayCommand(() =>
                 {
                     // Builds a fresh model from the current property values. When ClearCookies is
-                    // checked, null is passed instead of the held cookie collection.
+                    // checked, an empty cookie collection is passed instead of the held one.
                     SettingInfra.Save(new SettingModel()
                     {
                         BaseUrl = BaseUrl,
@@ -320,7 +320,7 @@ namespace SettingsWinUI.ViewModel
                         LoadFilesOnLoading=LoadFilesOnLoading, 
                         AdminContact=AdminContact,
                         SupportedFileFormats = SupportedFileFormats,
-                        Cookies = _clearCookies? null : Cookies
+                        Cookies = _clearCookies? new Dictionary<string, string>() : Cookies
                     });
 
                     // The notice opens only after Save returns. If Save throws, it is never shown.
