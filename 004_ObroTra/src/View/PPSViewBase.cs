@@ -97,7 +97,9 @@ namespace ObroTra.View
                         }
                     default:
                         SessionUtil.CleanAll();
-                        PPSViewBase.ShowBlocking(new BlockingOperationView(new PPSException(response.Header.Status.Message)));
+                        // The session monitor calls this from a worker thread; the error screen is
+                        // built on the window's thread.
+                        PPSViewBase.PPSInvoke(() => PPSViewBase.ShowBlocking(new BlockingOperationView(new PPSException(response.Header.Status.Message))));
                         break;
                 }
             }

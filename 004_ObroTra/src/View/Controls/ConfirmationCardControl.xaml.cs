@@ -115,6 +115,7 @@ namespace ObroTra.View.Controls
                                                }));
                     break;
                 case PrintingStatusEnum.Error:
+                case PrintingStatusEnum.PrintingFailed:
                     Dispatcher.BeginInvoke(new Action(
                                                () =>
                                                {

@@ -504,10 +504,14 @@ namespace ObroTra.ViewModel.Controls
             // SelectChanged fires mid-update. _selected keeps its old value, and a null value
             // reads as selected.
             _selectable = DocumentModel.IsSupported && DocumentModel.WorkingFile != null && DocumentModel.WorkingFile.Status == FileStatusEnum.RDY;
-            ActualThumb = _iconLoading;
-            TextThumbLoading = ResourceUtil.FindResource("CardControl_loading");
-            GetFilesFromRepository();
-            TriggerThumbnailDownload();
+            // The session monitor hands in a fresh model of the same file every few seconds; the
+            // card then keeps its files, its crop or range and their thumbnail.
+            if (GetFilesFromRepository())
+            {
+                ActualThumb = _iconLoading;
+                TextThumbLoading = ResourceUtil.FindResource("CardControl_loading");
+                TriggerThumbnailDownload();
+            }
             OnPropertyChanged(() => DocumentModel);
             OnPropertyChanged(() => IsSupportedFile);
             OnPropertyChanged(() => PagesFormatted);
@@ -522,7 +526,10 @@ namespace ObroTra.ViewModel.Controls
             }
         }
 
-        private void GetFilesFromRepository()
+        /// <summary>
+        /// Returns false when the card already holds these entries, which then keep its edits.
+        /// </summary>
+        private bool GetFilesFromRepository()
         {
             IDownloadedFile fileToCreate;
             IDownloadedFile thumbToCreate;
@@ -574,6 +581,10 @@ namespace ObroTra.ViewModel.Controls
             {
                 thumbToCreate = null;
             }
+            if (fileToCreate != null && fileToCreate == OriginalFile && thumbToCreate == OriginalThumbFile)
+            {
+                return false;
+            }
             // All three slots start as the same original entry. The edit methods copy before they
             // swap, so the original content is kept.
             OriginalFile = fileToCreate;
@@ -582,6 +593,7 @@ namespace ObroTra.ViewModel.Controls
             PreviousFile = OriginalFile;
             CurrentThumbFile = OriginalThumbFile;
             PreviousThumbFile = OriginalThumbFile;
+            return true;
         }
 
         public void TriggerThumbnailDownload()
@@ -1008,6 +1020,8 @@ namespace ObroTra.ViewModel.Controls
             // NextStatus is set before the status leaves its old value. A pause during the
             // download can then overwrite it with Paused, and the print thread reads it later.
             this.NextStatus = PrintingStatusEnum.Printing;
+            // A card printed again after a cancel or a printer fault gets its proxy going again.
+            this.PrintingProxy.ContinuePrinting = true;
             this.PrintingStatus = PrintingStatusEnum.Pending;
             // The file is downloaded only when the current entry has no stream yet. Otherwise
             // printing starts straight away.
@@ -1058,6 +1072,10 @@ namespace ObroTra.ViewModel.Controls
             {
                 try
                 {
+                    // Detached first, so a card printed again reports its job once.
+                    PrintingProxy.JobStateChanged -= new PrinterEventHandler(this.JobStateChanged);
+                    PrintingProxy.PrinterStatusChanged -= new PrinterEventHandler(this.PrinterStatusChanged);
+                    PrintingProxy.PrintingFailed -= new PrinterEventHandler(this.LogPrintingFailed);
                     PrintingProxy.JobStateChanged += new PrinterEventHandler(this.JobStateChanged);
                     PrintingProxy.PrinterStatusChanged += new PrinterEventHandler(this.PrinterStatusChanged);
                     PrintingProxy.PrintingFailed += new PrinterEventHandler(this.LogPrintingFailed);

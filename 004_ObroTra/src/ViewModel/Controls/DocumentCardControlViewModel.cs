@@ -21,6 +21,8 @@ namespace ObroTra.ViewModel.Controls
     public class DocumentCardControlViewModel : BaseCardControlViewModel
     {
         private const int _firstPage = 1;
+        // Pages of the document once a range has cut it; 0 before.
+        private int _rangePages;
 
         public DocumentCardControlViewModel(DocumentModel doc)
             : base(doc)
@@ -86,6 +88,8 @@ namespace ObroTra.ViewModel.Controls
         {
             get
             {
+                if (_rangePages > 0)
+                    return _rangePages;
                 if (DocumentModel.WorkingFile == null)
                     return 0;
                 return (int)DocumentModel.WorkingFile.Pages;
@@ -242,6 +246,13 @@ namespace ObroTra.ViewModel.Controls
         public void ApplyRangeToDocument()
         {
             this.DocumentHandler.RangePages(CurrentFile.FileStream, RangeSelection.StartPage, RangeSelection.EndPage);
+
+            // The cut document is priced and reported by its own pages, and a later range is
+            // taken from it, numbered 1..n.
+            _rangePages = RangeSelection.EndPage - RangeSelection.StartPage + 1;
+            RangeSelection.Maximum = _rangePages;
+            RangeSelection.StartPage = _firstPage;
+            RangeSelection.EndPage = _rangePages;
 
             // After the cut, the chosen start page becomes the document's first page, so it is
             // used as the thumbnail.
