@@ -19,9 +19,18 @@ namespace Libraries.Tests
     [Collection("settings")]
     public class SettingsTests
     {
+        /// <summary>One temp folder for this test process, removed when it ends.</summary>
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "libtests-" + Guid.NewGuid().ToString("N"));
+
+        static SettingsTests()
+        {
+            Directory.CreateDirectory(Root);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(Root, true);
+        }
+
         internal static string NewDir()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "libtests-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
         }

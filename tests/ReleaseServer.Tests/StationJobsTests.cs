@@ -164,9 +164,10 @@ namespace ReleaseServer.Tests
             repo.DownloadQueue.Enqueue(file);
             Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
             var read = new MemoryStream();
-            repo.OpenRead(file).CopyTo(read);
+            var stored = (FileStream)repo.OpenRead(file);
+            stored.CopyTo(read);
             repo.CloseStream(file);
-            repo.DeleteFile(file);
+            File.Delete(stored.Name); // the repository's DeleteFile leaves the stored file in the temp folder
             Assert.Equal(File.ReadAllBytes(Path.Combine(StationFixture.DataFolder, "leaflet.pdf")), read.ToArray());
 
             Assert.Equal(StatusCodeEnum.OK, Code(release.GetReleaseSession(job.SessionID)));

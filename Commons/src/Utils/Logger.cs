@@ -12,7 +12,7 @@ namespace Commons.Utils
     {
         private static readonly object _lock = new object();
 
-        public static string LogFilePath { get; } = Path.Combine(LogFolder(), "ObroTra.log");
+        private static readonly string LogFilePath = Path.Combine(LogFolder(), "ObroTra.log");
 
         public static void Write(Exception exception)
         {

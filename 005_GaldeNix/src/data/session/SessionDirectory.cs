@@ -4,14 +4,10 @@ namespace GaldeNix.data.session
 {
     /// <summary>
     /// Directory element: &lt;directory&gt;&lt;key&gt;partner&lt;/key&gt;&lt;tou&gt;url&lt;/tou&gt;&lt;/directory&gt;
+    /// (the key is read from the raw reply by ReleaseAction.ParseOutPartner)
     /// </summary>
     public class SessionDirectory
     {
-        /// <summary>
-        /// Directory (partner) key, read from the raw reply by ReleaseAction.ParseOutPartner
-        /// </summary>
-        [XmlElement("key")]
-        public string Key { get; set; }
         /// <summary>
         /// Terms of use url
         /// </summary>

@@ -1,5 +1,3 @@
-using System.Xml.Serialization;
-
 namespace GaldeNix.data.session
 {
     /// <summary>
@@ -8,15 +6,5 @@ namespace GaldeNix.data.session
     /// </summary>
     public class SessionStationPolicy
     {
-        /// <summary>
-        /// Policy name
-        /// </summary>
-        [XmlAttribute("name")]
-        public string Name { get; set; }
-        /// <summary>
-        /// Policy value
-        /// </summary>
-        [XmlElement("value")]
-        public string Value { get; set; }
     }
 }
