@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 using ObroTra.ViewModel;
 
 namespace ObroTra.View
@@ -20,35 +18,14 @@ namespace ObroTra.View
 
         public LoadingView Show()
         {
-            var mainV = MainView as MainWindow;
-            if (mainV != null)
-            {
-                var grid = mainV.Content as Grid;
-                grid.Children.Add(this);
-                grid.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#E5E8E8"));
-                grid.Children[0].Opacity = 0.20f;
-            }
+            ShowOverPage();
             return this;
         }
 
         public void Hide()
         {
             // Invoke lets Hide be called from the thread that builds the cards.
-            MainView.Dispatcher.Invoke((Action)(() =>
-            {
-                var mainV = MainView as MainWindow;
-                if (mainV != null)
-                {
-                    var grid = MainView.Content as Grid;
-                    int index = grid.Children.IndexOf(this);
-                    if (index >= 0)
-                    {
-                        grid.Children.RemoveAt(index);
-                    }
-                    grid.Background = null;
-                    grid.Children[0].Opacity = 1;
-                }
-            }));
+            MainView.Dispatcher.Invoke((Action)RemoveFromPage);
         }
 
         /// <summary>

@@ -35,6 +35,43 @@ namespace ObroTra.View
         public static double RemainingTime { get; set; }
 
         /// <summary>
+        /// Lays this view over the page and dims the page. Assumes the main window's content is a
+        /// Grid whose first child is the page being dimmed.
+        /// </summary>
+        protected void ShowOverPage()
+        {
+            var mainV = MainView as MainWindow;
+            if (mainV != null)
+            {
+                var grid = mainV.Content as Grid;
+                grid.Children.Add(this);
+                grid.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#E5E8E8"));
+                grid.Children[0].Opacity = 0.20f;
+            }
+        }
+
+        /// <summary>
+        /// Takes this view off the page again, on the window's thread.
+        /// </summary>
+        protected void RemoveFromPage()
+        {
+            var mainV = MainView as MainWindow;
+            if (mainV != null)
+            {
+                var grid = MainView.Content as Grid;
+
+                // Removing only when present lets Hide run more than once.
+                int index = grid.Children.IndexOf(this);
+                if (index >= 0)
+                {
+                    grid.Children.RemoveAt(index);
+                }
+                grid.Background = null;
+                grid.Children[0].Opacity = 1;
+            }
+        }
+
+        /// <summary>
         /// Metodo útil para verificar se a sessão ainda não fui fechada no casos que o servidor não executou a rotina de fechar sessão.
         /// </summary>
         /// <returns>True se a sessão de liberação estiver válida; caso a sessão tenha sido fechada ou expirada

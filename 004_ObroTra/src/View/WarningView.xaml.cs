@@ -75,17 +75,8 @@ namespace ObroTra.View
 
         public WarningView Show()
         {
-            var mainV = MainView as MainWindow;
             IsVisible = true;
-            if (mainV != null)
-            {
-                // Assumes the main window's content is a Grid whose first child is the page being
-                // dimmed.
-                var grid = mainV.Content as Grid;
-                grid.Children.Add(this);
-                grid.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#E5E8E8"));
-                grid.Children[0].Opacity = 0.20f;
-            }
+            ShowOverPage();
             return this;
         }
 
@@ -98,21 +89,8 @@ namespace ObroTra.View
             // Invoke lets Hide be called from non-UI threads.
             MainView.Dispatcher.Invoke((Action)(() =>
             {
-                var mainV = MainView as MainWindow;
                 IsVisible = false;
-                if (mainV != null)
-                {
-                    var grid = MainView.Content as Grid;
-
-                    // Removing only when present lets Hide run more than once.
-                    int index = grid.Children.IndexOf(this);
-                    if (index >= 0)
-                    {
-                        grid.Children.RemoveAt(index);
-                    }
-                    grid.Background = null;
-                    grid.Children[0].Opacity = 1;
-                }
+                RemoveFromPage();
             }));
         }
 
