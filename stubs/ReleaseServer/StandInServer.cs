@@ -142,18 +142,19 @@ namespace ReleaseServer
         }
 
         /// <summary>
-        /// By the station tag: none or unknown 12, else 14 or 0 by its terms of use. An operator
-        /// session that is sent but unknown is reported expired (7); when none is sent the station
-        /// gets a fresh one.
+        /// By the station tag: none or unknown 12, unless a logged-in operator's session is sent
+        /// (0), else 14 or 0 by its terms of use. An operator session that is sent but unknown is
+        /// reported expired (7); when none is sent the station gets a fresh one.
         /// </summary>
         private Reply CheckStatus(HttpListenerRequest request, HttpListenerResponse response)
         {
             Station station = StationOf(request);
+            string session = CookieOf(request, CookieOperatorSession);
+            OperatorSession op;
             if (station == null)
             {
-                return Answer(12, "Station requires activation");
+                return session != null && operatorSessions.TryGetValue(session, out op) && op.Station == null ? Answer(0, "OK") : Answer(12, "Station requires activation");
             }
-            string session = CookieOf(request, CookieOperatorSession);
             if (session != null && !operatorSessions.ContainsKey(session))
             {
                 return Answer(7, "Operator session expired");

@@ -128,6 +128,7 @@ namespace ReleaseServer.Tests
 
             Assert.Equal(StatusCodeEnum.OK, Code(op.Login(Email, Password)));
             string session = Settings.Cookies["ePrintOperatorSession"];
+            Assert.Equal(StatusCodeEnum.OK, Code(station.CheckStationStatus()));
             Assert.Equal(StatusCodeEnum.OK, Code(release.ReleaseJob(ReleaseCode)));
 
             Assert.Equal(StatusCodeEnum.OK, Code(op.Logout()));
