@@ -303,25 +303,25 @@ namespace SettingsWinUI.ViewModel
                 // Every read of ClickSave returns a new command instance.
                 return new RelayCommand(() =>
                 {
-                    // Builds a fresh model from the current property values. When ClearCookies is
-                    // checked, an empty cookie collection is passed instead of the held one.
-                    SettingInfra.Save(new SettingModel()
-                    {
-                        BaseUrl = BaseUrl,
-                        DocumentPrinter = DocumentPrinter, 
-                        ImagePrinter = ImagePrinter, 
-                        Culture = Culture, 
-                        MinimalDPI = MinimalDPI, 
-                        IdleTime = IdleTime, 
-                        JobSessionTimeout = SessionTimeout, 
-                        DisplayMessageSessionTime = SessionTimeoutDisplay, 
-                        DisplayRemainingSessionTime = SessionRemainingTimeDisplay, 
-                        JobPrintingTimeout = PrintingTimeout, 
-                        LoadFilesOnLoading=LoadFilesOnLoading, 
-                        AdminContact=AdminContact,
-                        SupportedFileFormats = SupportedFileFormats,
-                        Cookies = _clearCookies? new Dictionary<string, string>() : Cookies
-                    });
+                    // Writes the current property values into the loaded model, so the fields the
+                    // screen does not edit are kept. When ClearCookies is checked, an empty cookie
+                    // collection is stored instead of the held one.
+                    SettingModel settings = SettingInfra.Load();
+                    settings.BaseUrl = BaseUrl;
+                    settings.DocumentPrinter = DocumentPrinter;
+                    settings.ImagePrinter = ImagePrinter;
+                    settings.Culture = Culture;
+                    settings.MinimalDPI = MinimalDPI;
+                    settings.IdleTime = IdleTime;
+                    settings.JobSessionTimeout = SessionTimeout;
+                    settings.DisplayMessageSessionTime = SessionTimeoutDisplay;
+                    settings.DisplayRemainingSessionTime = SessionRemainingTimeDisplay;
+                    settings.JobPrintingTimeout = PrintingTimeout;
+                    settings.LoadFilesOnLoading = LoadFilesOnLoading;
+                    settings.AdminContact = AdminContact;
+                    settings.SupportedFileFormats = SupportedFileFormats;
+                    settings.Cookies = _clearCookies ? new Dictionary<string, string>() : Cookies;
+                    SettingInfra.Save(settings);
 
                     // The notice opens only after Save returns. If Save throws, it is never shown.
                     new WarningView().Show();
