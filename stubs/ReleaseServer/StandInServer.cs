@@ -149,12 +149,12 @@ namespace ReleaseServer
         private Reply CheckStatus(HttpListenerRequest request, HttpListenerResponse response)
         {
             Station station = StationOf(request);
-            string session = CookieOf(request, CookieOperatorSession);
-            OperatorSession op;
             if (station == null)
             {
-                return session != null && operatorSessions.TryGetValue(session, out op) && op.Station == null ? Answer(0, "OK") : Answer(12, "Station requires activation");
+                OperatorSession op = OperatorOf(request);
+                return op != null && op.Station == null ? Answer(0, "OK") : Answer(12, "Station requires activation");
             }
+            string session = CookieOf(request, CookieOperatorSession);
             if (session != null && !operatorSessions.ContainsKey(session))
             {
                 return Answer(7, "Operator session expired");
@@ -226,17 +226,22 @@ namespace ReleaseServer
         }
 
         /// <summary>
+        /// Known operator session of the cookie, if any
+        /// </summary>
+        private OperatorSession OperatorOf(HttpListenerRequest request)
+        {
+            OperatorSession op;
+            string session = CookieOf(request, CookieOperatorSession);
+            return session != null && operatorSessions.TryGetValue(session, out op) ? op : null;
+        }
+
+        /// <summary>
         /// 0 for a logged-in operator's session, or the tag or station session of an activated
         /// station whose terms of use are accepted; 14 while they are not; 2 otherwise.
         /// </summary>
         private int Authorize(HttpListenerRequest request)
         {
-            OperatorSession op;
-            string session = CookieOf(request, CookieOperatorSession);
-            if (session == null || !operatorSessions.TryGetValue(session, out op))
-            {
-                op = null;
-            }
+            OperatorSession op = OperatorOf(request);
             if (op != null && op.Station == null)
             {
                 return 0;
