@@ -111,6 +111,7 @@ namespace Infrastructure.Implementation
                     if (CheckFileExists())
                     {
                         _settingModel = LoadSettingModel(GetConfigFilePath());
+                        lastWrite = File.GetLastWriteTime(GetConfigFilePath());
                     }
                     else
                     {
@@ -155,8 +156,9 @@ namespace Infrastructure.Implementation
                 // Only the cookies are carried over; every other older setting is discarded.
                 _settingModel.Cookies = previewsConfigurations.Cookies;
 
-                // The whole ".pre" folder is deleted, so the migration happens at most once. The
-                // merged cookies are not saved to disk here.
+                // The merged cookies are saved before the whole ".pre" folder is deleted, so the
+                // migration happens at most once and loses nothing.
+                Save(_settingModel);
                 Directory.Delete(Path.Combine(GetConfigPath(), ".pre"), true);
             }
         }
@@ -168,9 +170,7 @@ namespace Infrastructure.Implementation
         public bool ShouldReloadSettings()
         {
             DateTime fileWritten = File.GetLastWriteTime(GetConfigFilePath());
-            // Reports a reload if nothing is cached or the file is newer than the last save.
-            // lastWrite is set only by Save, so after a plain Load it stays at its default and any
-            // existing file counts as newer.
+            // Reports a reload if nothing is cached or the file is newer than the last load or save.
             return (SettingInfra._settingModel == null) || (DateTime.Compare(lastWrite, fileWritten) < 0);
         }
 
