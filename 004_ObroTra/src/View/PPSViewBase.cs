@@ -79,9 +79,9 @@ namespace ObroTra.View
         public bool ValidateSessionState(out IEnumerable<DocumentModel> documentList)
         {
             documentList = null;
-            // Only a SUCCESS reply forces true. Without a session ID no server call is made and
-            // the closed flag alone decides. The other status codes leave this starting value as
-            // it is.
+            // Only a SUCCESS reply forces true, and a reply that clears the session gives false.
+            // Without a session ID no server call is made and the closed flag alone decides. A
+            // reply that arrives while printing leaves this starting value as it is.
             bool result = !SessionStateIsClosed;
             // Copies the static once, so the check and the server call use the same ID even if the
             // property changes meanwhile.
@@ -109,6 +109,7 @@ namespace ObroTra.View
                         else
                         {
                             SessionUtil.CleanAll();
+                            result = false;
                             Logger.Write("Invalid Request: Message=" + response.Header.Status.Message + ", OptionalMessage=" + response.Header.Status.OptionalMessage);
                             // isCheckStatus lets the station status send the user to login or
                             // terms of use instead of RequestView.
@@ -127,6 +128,7 @@ namespace ObroTra.View
                         else
                         {
                             SessionUtil.CleanAll();
+                            result = false;
                             Logger.Write("Session Check failed: StatusCode=" + response.Header.Status.Code.ToString()
                                 + ", Message=" + response.Header.Status.Message + ", OptionalMessage=" + response.Header.Status.OptionalMessage);
                             PPSViewBase.Navigate<RequestView>(isCheckStatus: true);
@@ -134,6 +136,7 @@ namespace ObroTra.View
                         }
                     default:
                         SessionUtil.CleanAll();
+                        result = false;
                         // The session monitor calls this from a worker thread; the error screen is
                         // built on the window's thread.
                         PPSViewBase.PPSInvoke(() => PPSViewBase.ShowBlocking(new BlockingOperationView(new PPSException(response.Header.Status.Message))));

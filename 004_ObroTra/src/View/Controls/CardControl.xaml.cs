@@ -140,6 +140,7 @@ namespace ObroTra.View.Controls
             // A null DataContext throws at the subscription below, and any type other than
             // BaseCardControlViewModel throws at the cast.
             BaseCardControlViewModel vm = (BaseCardControlViewModel)DataContext;
+            vm.DoLoadCompleted -= DoLoadCompleted;
             vm.DoLoadCompleted += DoLoadCompleted;
 
             var img = (BitmapSource)vm.ActualThumb;
@@ -163,8 +164,9 @@ namespace ObroTra.View.Controls
                 AdjustImage(img);
             }
 
-            // Removing the handler before adding it keeps a repeated Loaded, such as the card
-            // re-entering the visual tree, from subscribing CardControlEffect twice.
+            // Removing the handlers before adding them keeps a repeated Loaded, such as the card
+            // re-entering the visual tree, from subscribing DoLoadCompleted or CardControlEffect
+            // twice.
             vm.SelectChanged -= CardControlEffect;
             vm.SelectChanged += CardControlEffect;
             // Apply the current selection now rather than waiting for the next SelectChanged.
@@ -208,6 +210,9 @@ namespace ObroTra.View.Controls
             {
                 ((System.Windows.Controls.Border)this.Parent).Style = ((System.Windows.Style)FindResource("cardControlBorder"));
                 GridMain.Opacity = 0.4;
+                // Under the pointer the checkbox stays in reach; leaving the card restores this look.
+                if (!BorderOutline.IsMouseOver)
+                    SetCardUnselected();
             }
             // The copy buttons work only on a selected card.
             Minus.IsEnabled = isSelected;
@@ -258,7 +263,9 @@ namespace ObroTra.View.Controls
             // only while its count is 1; otherwise the text turns orange.
             if (vm != null && vm.NumberCopy == 1)
             {
-                vm.NumberCopy = Convert.ToInt32(NumberCopy.Text);
+                // An empty box or a non-digit leaves the count as it is.
+                if (int.TryParse(NumberCopy.Text, out int copies))
+                    vm.NumberCopy = copies;
             }
             else
             {

@@ -130,7 +130,11 @@ namespace ObroTra.View.Controls
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             var vm = Model;
+            // Removing the handlers before adding them keeps a repeated Loaded from subscribing
+            // them twice.
+            vm.DoLoadCompleted -= DoLoadCompleted;
             vm.DoLoadCompleted += DoLoadCompleted;
+            vm.DoPrintingStatusChange -= vm_DoPrintingStatusChange;
             vm.DoPrintingStatusChange += vm_DoPrintingStatusChange;
 
             var img = vm.ActualThumb;

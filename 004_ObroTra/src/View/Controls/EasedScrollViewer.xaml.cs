@@ -32,10 +32,12 @@ namespace ObroTra.View.Controls
         public EasedScrollViewer()
         {
             _timer = new DispatcherTimer();
-            // Runs for the control's whole life, driving both dragging and the glide.
+            // Runs while the control is in the visual tree, driving both dragging and the glide.
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 2);
             _timer.Tick += timer_Tick;
             _timer.Start();
+            Loaded += (sender, e) => _timer.Start();
+            Unloaded += (sender, e) => _timer.Stop();
         }
 
         public void ScrollToHorizontal(double scrolled)
