@@ -104,8 +104,8 @@ namespace ObroTra.ViewModel
         {
             try
             {   
-                // Disabled before the facade call and enabled again only after the status has been
-                // routed.
+                // Disabled before the facade call and enabled again once the status has been routed
+                // or the call has failed.
                 ButtonsEnabled = false;
                 var stationFacade = FacadeFactory.CreateInstance<IStationFacade>();
                 ResponseModel result = stationFacade.ActivateStation(ActivationCode);
@@ -141,7 +141,9 @@ namespace ObroTra.ViewModel
             }
             catch (Exception error)
             {
+                PPSViewBase.HideLoadingControl();
                 PPSViewBase.ShowAlertMessage(new WarningViewModel { LoggerException = error });
+                ButtonsEnabled = true;
             }
         }
 

@@ -335,19 +335,26 @@ namespace ObroTra.ViewModel
         {
             string strDefaultPrinter = "";
 
-            // Returns an empty string when WMI reports no printer marked as default.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * from Win32_Printer");
-            foreach (ManagementBaseObject printer in searcher.Get())
+            // Returns an empty string when WMI reports no printer marked as default. The searcher,
+            // its result and each printer read are disposed, so no COM object is left behind.
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * from Win32_Printer"))
+            using (ManagementObjectCollection printers = searcher.Get())
             {
-                object printerName = printer.GetPropertyValue("Name");
-                printer.GetPropertyValue("Status");
-                object isDefault = printer.GetPropertyValue("Default");
-                printer.GetPropertyValue("Network");
-                // Stops at the default printer
-                if (isDefault.ToString().ToLower() == "true")
+                foreach (ManagementBaseObject printer in printers)
                 {
-                    strDefaultPrinter = printerName.ToString();
-                    break;
+                    using (printer)
+                    {
+                        object printerName = printer.GetPropertyValue("Name");
+                        printer.GetPropertyValue("Status");
+                        object isDefault = printer.GetPropertyValue("Default");
+                        printer.GetPropertyValue("Network");
+                        // Stops at the default printer
+                        if (isDefault.ToString().ToLower() == "true")
+                        {
+                            strDefaultPrinter = printerName.ToString();
+                            break;
+                        }
+                    }
                 }
             }
 

@@ -186,6 +186,16 @@ namespace ObroTra.ViewModel
 
             // Clears a stop left over from an earlier run, so the new run is not ended at once.
             BaseCardControlViewModel.StopPrinting = false;
+            // One handler for every file, kept so that it can be detached again below.
+            BaseCardControlViewModel.PrintingStatusChange statusChanged = status =>
+            {
+                // Pause is offered only while at least one file is Rendering.
+                EnablePause = ListOfFilesToPrint.Any(o => o.PrintingStatus == PrintingStatusEnum.Rendering);
+                if (DoCentralizeCard != null)
+                {
+                    DoCentralizeCard();
+                }
+            };
             foreach (var file in ListOfFilesToPrint)
             {
                 file.PrintingStatus = PrintingStatusEnum.Started;
@@ -194,20 +204,12 @@ namespace ObroTra.ViewModel
                 DoCancelPrinting += file.DoCancelPrinting;
                 file.DoPrinterRequiringUserIntervention += PrinterRequiringUserIntervention;
                 file.DoPrinterRequiringContinue += PrinterRequiringContinue;
-                file.DoPrintingStatusChange += status =>
-                {
-                    // Pause is offered only while at least one file is Rendering.
-                    EnablePause = ListOfFilesToPrint.Any(o => o.PrintingStatus == PrintingStatusEnum.Rendering);
-                    if (DoCentralizeCard != null)
-                    {
-                        DoCentralizeCard();
-                    }
-                };
+                file.DoPrintingStatusChange += statusChanged;
             }
 
             foreach (var file in ListOfFilesToPrint)
             {
-                // Unselected files are not sent, but the wait loop below still visits them.
+                // Unselected files are not sent, so the wait loop below does not wait on them.
                 if (file.notSelected == true)
                     continue;
                 file.Print();
@@ -215,9 +217,9 @@ namespace ObroTra.ViewModel
 
             foreach (var file in ListOfFilesToPrint)
             {
-                // Waits for one file at a time, polling every 500 ms, until it is Finished,
+                // Waits for one sent file at a time, polling every 500 ms, until it is Finished,
                 // Failure or Canceled, or until printing is stopped.
-                while (!BaseCardControlViewModel.StopPrinting &&
+                while (!file.notSelected && !BaseCardControlViewModel.StopPrinting &&
                     file.PrintingStatus != PrintingStatusEnum.Finished && file.PrintingStatus != PrintingStatusEnum.Failure && file.PrintingStatus != PrintingStatusEnum.Canceled)
                 {
                     // Once the session is closed, a file still Queuing is cancelled instead of
@@ -230,10 +232,13 @@ namespace ObroTra.ViewModel
                     ThreadManager.Sleep(500);
                 }
                 // Detached after its wait ends, so later pause, resume or cancel reach only the
-                // files still being waited on.
+                // files still being waited on, and a later run on the same files attaches afresh.
                 DoPausePrinting -= file.DoPausePrinting;
                 DoResumePrinting -= file.DoResumePrinting;
                 DoCancelPrinting -= file.DoCancelPrinting;
+                file.DoPrinterRequiringUserIntervention -= PrinterRequiringUserIntervention;
+                file.DoPrinterRequiringContinue -= PrinterRequiringContinue;
+                file.DoPrintingStatusChange -= statusChanged;
             }
             if (WarningView.IsVisible)
             {

@@ -110,9 +110,10 @@ namespace ObroTra.ViewModel
         {
             get
             {
+                // Cancel closes the image stream and clears the crop and revert before leaving.
                 return new RelayCommand(() =>
                 {
-                    PPSViewBase.Navigate<CardListView>();
+                    ProcessClickCancel();
                 });
             }
         }

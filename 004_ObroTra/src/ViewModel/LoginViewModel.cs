@@ -119,7 +119,7 @@ namespace ObroTra.ViewModel
             try
             {
                 // An exception from the facade or from reading the response header lands in the
-                // catch below and is shown as a warning.
+                // catch below, which also hides the overlay, and is shown as a warning.
                 ResponseModel loginResponse = FacadeFactory.CreateInstance<IOperatorFacade>().Login(UserName, password);
                 StatusCode = loginResponse.Header.Status.Code;
                 // The overlay is hidden before any branch so it is not left over the next screen
@@ -143,6 +143,7 @@ namespace ObroTra.ViewModel
             }
             catch (Exception error)
             {
+                PPSViewBase.HideLoadingControl();
                 PPSViewBase.ShowAlertMessage(new WarningViewModel { LoggerException = error });
             }
         }

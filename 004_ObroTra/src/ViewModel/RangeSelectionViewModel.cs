@@ -331,9 +331,15 @@ namespace ObroTra.ViewModel
         public ImageSource GetPageImage(Int32 page)
         {
             _file.Repository.OpenRead(File);
-            ImageSource imageSource = this.DocumentHandler.GeneratePageImage(_file.FileStream, page);
-            _file.Repository.CloseStream(File);
-            return imageSource;
+            try
+            {
+                return this.DocumentHandler.GeneratePageImage(_file.FileStream, page);
+            }
+            finally
+            {
+                // Closed also when rendering throws.
+                _file.Repository.CloseStream(File);
+            }
         }
 
         #region Commands

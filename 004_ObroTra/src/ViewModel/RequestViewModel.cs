@@ -62,8 +62,9 @@ namespace ObroTra.ViewModel
         {
             get
             {
-                // Whatever is assigned is shown with every "informed " removed.
-                return _mainMessage.Replace("informed ", "");
+                // Whatever is assigned is shown with every "informed " removed; no message shows
+                // nothing.
+                return _mainMessage?.Replace("informed ", "");
             }
 
             set
@@ -214,8 +215,11 @@ namespace ObroTra.ViewModel
         {
             Model.ResponseModel response;
             response = FacadeFactory.CreateInstance<IStationFacade>().CheckStationStatus();
-            // Separators are stripped before sending, so "1234 5678" goes out as "12345678".
-            response = FacadeFactory.CreateInstance<IReleaseFacade>().ReleaseJob(ReleaseCode.Replace(SeparatorCode, string.Empty));
+            // The code is sent only from a ready station; any other station status is validated
+            // below like a refused release. Separators are stripped before sending, so "1234 5678"
+            // goes out as "12345678".
+            if (response.Header.Status.Code == StatusCodeEnum.OK)
+                response = FacadeFactory.CreateInstance<IReleaseFacade>().ReleaseJob(ReleaseCode.Replace(SeparatorCode, string.Empty));
 
             if (ValidateResponse(response))
             {
@@ -312,6 +316,9 @@ namespace ObroTra.ViewModel
                 bool abortThread = false;
                 bool isSessionClosed = false;
                 bool activeSession = true;
+                // Set while a check runs, so a check slower than five seconds is not joined by a
+                // second one.
+                bool validating = false;
 
                 PPSViewBase.StartSessionClockAnimation();
 
@@ -333,8 +340,9 @@ namespace ObroTra.ViewModel
                         isSessionClosed = string.IsNullOrEmpty(PPSViewBase.JobReleaseSessionID) || PPSViewBase.MainView.Dispatcher.HasShutdownFinished;
                     } while (!abortThread && !isSessionClosed && activeSession && (count < 5));
 
-                    if (!abortThread && activeSession)
+                    if (!abortThread && activeSession && !validating)
                     {
+                        validating = true;
                         // The check runs on its own thread so the clock keeps ticking while it
                         // waits. Its result in activeSession is only read by the outer loop's next
                         // test.
@@ -367,6 +375,10 @@ namespace ObroTra.ViewModel
                                     new WarningViewModel { Message = "Failed to monitor session" });
                                 PPSViewBase.Navigate<RequestView>(null, false);
                             }
+                            finally
+                            {
+                                validating = false;
+                            }
                         }).Start();
                     }
                 } while (!abortThread && !isSessionClosed && activeSession);
@@ -389,6 +401,10 @@ namespace ObroTra.ViewModel
                 case StatusCodeEnum.OK:
                     return true;
 
+                // An expired operator session or a station needing activation goes to login, as the
+                // station status check does in PPSViewBase.Navigate.
+                case StatusCodeEnum.OPERATOR_SESSION_EXPIRED:
+                case StatusCodeEnum.STATION_REQUIRES_ACTIVATION:
                 case StatusCodeEnum.UNAUTHORIZED:
                     PPSViewBase.Navigate<StationLoginView>(null, false);
                     break;
@@ -417,6 +433,7 @@ namespace ObroTra.ViewModel
         public void CommunicationError(Exception ex)
         {
             EnableButtons = true;
+            EnableReleaseCode = true;
             MainMessage = "Communication with the server has failed.";
             // Must come after MainMessage, because setting MainMessage clears CheckMessage.
             CheckMessage = "Please contact the technical support";

@@ -82,10 +82,11 @@ namespace ObroTra.ViewModel
             {
                 //Verifica o status da estação
                 ResponseModel status = StationBO.CheckStationStatus();
-                // Status, body, session and directory are read before the switch, so a missing one
-                // throws even on Success. The outer catch then shows an alert and sends the user
-                // back to login.
-                string urlTOU = status.Body.Session.Directory.Tou;
+                // The terms' address is read before the switch. A reply without body, session or
+                // directory gives no address, so an error status still reaches its own alert below;
+                // only a missing header or status throws, and the outer catch then shows an alert
+                // and sends the user back to login.
+                string urlTOU = status.Body?.Session?.Directory?.Tou;
                 switch(status.Header.Status.Code)
                 {
                     case StatusCodeEnum.OK:
@@ -245,7 +246,8 @@ namespace ObroTra.ViewModel
                                 VisibilityTermsOfUse = Visibility.Visible;
                             });
                         }
-                        // Only this branch re-enables the buttons, so the user can answer again.
+                        // Only this branch and a failed call re-enable the buttons, so the user can
+                        // answer again.
                         EnableButtons = true;
                         break;
                 }
@@ -253,16 +255,35 @@ namespace ObroTra.ViewModel
             }
             catch(Exception ex)
             {
+                // As in the default branch: the overlay goes, the terms come back with the alert's
+                // action and the buttons are enabled, so the user can answer again.
                 VisibilityTermsOfUse = Visibility.Hidden;
-                PPSViewBase.ShowAlertMessage(new WarningViewModel() { LoggerException = ex });
+                PPSViewBase.HideLoadingControl();
+                WarningView wnd = PPSViewBase.ShowAlertMessage(new WarningViewModel() { LoggerException = ex });
+                if (wnd != null)
+                {
+                    wnd.DoPrimaryAction += new WarningView.PrimaryAction(() =>
+                    {
+                        VisibilityTermsOfUse = Visibility.Visible;
+                    });
+                }
+                EnableButtons = true;
             }
         }
 
         public void ProcessDisagree()
         {
             // The response is not inspected. Cookies are cleared and activation is shown whatever
-            // status comes back. Exceptions are not caught here.
-            StationBO.ActivationConfirm(false, string.Empty);
+            // status comes back. Exceptions are not caught here: the loading worker shows them, and
+            // the buttons come back so the answer can be sent again.
+            try
+            {
+                StationBO.ActivationConfirm(false, string.Empty);
+            }
+            finally
+            {
+                EnableButtons = true;
+            }
             ISettingInfra infra = InfraFactory.CreateInstance<ISettingInfra>();
             var setting = infra.Load();
             // The saved settings are reloaded, emptied of cookies and written back before

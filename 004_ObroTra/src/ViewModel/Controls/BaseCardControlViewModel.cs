@@ -598,7 +598,8 @@ namespace ObroTra.ViewModel.Controls
 
         public void TriggerThumbnailDownload()
         {
-            if (DocumentModel.ThumbFile == null)
+            // No thumbnail entry was made without a working file or with an empty ThumbUrl.
+            if (OriginalThumbFile == null)
             {
                 ActualThumb = _iconBroken;
                 TextThumbLoading = ResourceUtil.FindResource("CardControl_no_preview");
@@ -628,13 +629,19 @@ namespace ObroTra.ViewModel.Controls
                 Stream stream;
                 switch (file.State)
                 {
-                    // Both end states count as finished. The thumbnail is read from the repository
-                    // stream and the load-completed listeners are told.
+                    // Both end states count as finished and the load-completed listeners are told.
+                    // A complete thumbnail is decoded in full from the repository stream, which is
+                    // then closed; a failed one shows the broken icon.
                     case DownloadState.COMPLETE:
-                    case DownloadState.ERRORED:
                         TextThumbLoading = string.Empty;
                         stream = file.Repository.OpenRead(file);
-                        ActualThumb = BitmapFrame.Create(stream);
+                        ActualThumb = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                        file.Repository.CloseStream(file);
+                        OnDoLoadCompleted();
+                        break;
+                    case DownloadState.ERRORED:
+                        ActualThumb = _iconBroken;
+                        TextThumbLoading = ResourceUtil.FindResource("CardControl_no_preview");
                         OnDoLoadCompleted();
                         break;
                     // In states that are not final, only a recorded download exception is logged
@@ -657,6 +664,14 @@ namespace ObroTra.ViewModel.Controls
             // After a revert, Previous is rebuilt from the original under the ".Previous" key, so
             // the next revert has a copy to swap with.
             PreviousFile = repository.CopyFile(OriginalFile, OriginalFile.Id + ".Previous");
+            // The thumbnails are reverted alongside, as MoveCurrentToPrevious swapped them.
+            if (CurrentThumbFile != null)
+            {
+                repository = CurrentThumbFile.Repository;
+                repository.SwapFile(CurrentThumbFile, PreviousThumbFile);
+                repository.DeleteFile(PreviousThumbFile);
+                PreviousThumbFile = repository.CopyFile(OriginalThumbFile, OriginalThumbFile.Id + ".Previous");
+            }
         }
 
         protected void OnDoLoadCompleted()
@@ -1162,7 +1177,7 @@ namespace ObroTra.ViewModel.Controls
                     break;
 
                 case Commons.Enums.PrintingStatusEnum.Paused:
-                    DoPrintingStatusChange(Commons.Enums.PrintingStatusEnum.Paused);
+                    DoPrintingStatusChange?.Invoke(Commons.Enums.PrintingStatusEnum.Paused);
                     break;
 
                 case Commons.Enums.PrintingStatusEnum.OutOfPaper:
@@ -1170,11 +1185,11 @@ namespace ObroTra.ViewModel.Controls
                 case Commons.Enums.PrintingStatusEnum.PaperJam:
                     // Out of paper, paper jam and general intervention all go to the same listener
                     // with the exact status.
-                    DoPrinterRequiringUserIntervention(currentStarus);
+                    DoPrinterRequiringUserIntervention?.Invoke(currentStarus);
                     break;
                 case Commons.Enums.PrintingStatusEnum.WaitingOnUser:
 
-                    DoPrinterRequiringContinue();
+                    DoPrinterRequiringContinue?.Invoke();
 
                     // After the listener is asked to continue, the card records Printing instead
                     // of WaitingOnUser.
@@ -1263,12 +1278,16 @@ namespace ObroTra.ViewModel.Controls
         {
             // This covers a pause waiting in NextStatus, a real pause, and a printer that needed
             // intervention. NextStatus is set first, so a print thread that is waiting goes on to
-            // print.
+            // print. While the file is still downloading, nothing is spooled yet, so only
+            // NextStatus changes and the status stays Downloading.
             if (NextStatus == PrintingStatusEnum.Paused || PrintingStatus == PrintingStatusEnum.Paused || PrintingStatus == PrintingStatusEnum.RequiringUserIntervention)
             {
                 NextStatus = PrintingStatusEnum.Printing;
-                this.PrintingStatus = PrintingStatusEnum.Printing;
-                this.PrintingProxy.Resume(this.NameToPrint);
+                if (this.PrintingStatus != PrintingStatusEnum.Downloading)
+                {
+                    this.PrintingStatus = PrintingStatusEnum.Printing;
+                    this.PrintingProxy.Resume(this.NameToPrint);
+                }
             }
         }
 
