@@ -65,6 +65,11 @@ namespace Libraries.Tests
                 IDownloadedFile copy = repo.CopyFile(file, "copy");
                 Assert.Equal(DownloadState.COMPLETE, copy.State);
                 Assert.Equal(Payload, ReadBack(repo, copy));
+                if (kind == "encrypted") // each stored file has its own IV, so equal content is stored unequal
+                {
+                    var stored = Directory.GetFiles(((FileSystemRepository)repo).BaseDirectoryPath).Select(File.ReadAllBytes).ToArray();
+                    Assert.NotEqual(stored[0], stored[1]);
+                }
 
                 if (kind == "memory") return; // in memory the content lives on the file object: nothing to swap
                 IDownloadedFile other = repo.AddFile("other", file.FileModel);
@@ -73,7 +78,34 @@ namespace Libraries.Tests
                 repo.SwapFile(file, other);
                 Assert.Equal(new byte[] { 1, 2, 3 }, ReadBack(repo, file));
                 Assert.Equal(Payload, ReadBack(repo, other));
+                // copying the short content onto the longer copy leaves nothing of the old content
+                Assert.Equal(new byte[] { 1, 2, 3 }, ReadBack(repo, repo.CopyFile(file, "copy")));
             }
+        }
+
+        [Fact]
+        public void DownloadQueue_CompletesWithoutContentLength()
+        {
+            IDownloadRepository repo = NewRepository("encrypted");
+            using (var source = new Loopback(c => { c.Response.SendChunked = true; return Payload; }))
+            {
+                var (file, error) = Download(repo, source.Url + "/files/7");
+                Assert.Null(error);
+                Assert.Equal(DownloadState.COMPLETE, file.State);
+                Assert.Equal(Payload, ReadBack(repo, file));
+            }
+        }
+
+        [Theory]
+        [InlineData("memory")]
+        [InlineData("filesystem")]
+        [InlineData("encrypted")]
+        public void CopyFile_OfFileWithoutContent_GivesEmptyCompleteCopy(string kind)
+        {
+            IDownloadRepository repo = NewRepository(kind);
+            IDownloadedFile copy = repo.CopyFile(repo.AddFile(new FileModel { Id = 3, Url = "http://host/f" }), "copy");
+            Assert.Equal(DownloadState.COMPLETE, copy.State);
+            Assert.Empty(ReadBack(repo, copy));
         }
 
         [Fact]

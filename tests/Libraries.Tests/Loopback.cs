@@ -9,7 +9,8 @@ namespace Libraries.Tests
 {
     /// <summary>
     /// In-process HTTP source on a free 127.0.0.1 port: answers each request with the given
-    /// function and records "METHOD rawurl" of every request.
+    /// function (sent with its length unless the function set SendChunked) and records
+    /// "METHOD rawurl" of every request.
     /// </summary>
     internal sealed class Loopback : IDisposable
     {
@@ -33,7 +34,7 @@ namespace Libraries.Tests
                     try { c = await listener.GetContextAsync(); } catch { return; }
                     lock (Requests) Requests.Add(c.Request.HttpMethod + " " + c.Request.RawUrl);
                     byte[] body = answer(c);
-                    c.Response.ContentLength64 = body.Length;
+                    if (!c.Response.SendChunked) c.Response.ContentLength64 = body.Length;
                     c.Response.OutputStream.Write(body, 0, body.Length);
                     c.Response.Close();
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Threading;
 using FileStreaming.Repository;
@@ -82,6 +83,7 @@ namespace FileStreaming.Download
         }
         private void ResponseCallback(IAsyncResult asyncResult)
         {
+            Stream writeStream = null;
             try
             {
                 // Each callback carries the file as its state object; a mismatch means the result
@@ -92,13 +94,13 @@ namespace FileStreaming.Download
                 }
 
                 HttpResponse = HttpRequest.EndGetResponse(asyncResult);
-                // ContentLength is -1 when the server sends no length, which later prevents the
-                // completion check from matching.
+                // ContentLength is -1 when the server sends no length; the completion check then
+                // takes the end of the stream as the end of the file.
                 DownloadedFile.ContentLength = HttpResponse.ContentLength;
 
                 // The write stream must be open before the first read completes, since each chunk
                 // goes straight to the repository.
-                DownloadedFile.Repository.OpenWrite(DownloadedFile);
+                writeStream = DownloadedFile.Repository.OpenWrite(DownloadedFile);
 
                 var responseStream = HttpResponse.GetResponseStream();
 
@@ -116,6 +118,23 @@ namespace FileStreaming.Download
             catch (Exception ex)
             {
                 Logger.Write(ex);
+                // The response, and the write stream when it was opened, are released before the
+                // state changes; closing the response also closes its stream.
+                try
+                {
+                    if (HttpResponse != null)
+                    {
+                        HttpResponse.Close();
+                    }
+                    if (writeStream != null)
+                    {
+                        DownloadedFile.Repository.CloseStream(DownloadedFile);
+                    }
+                }
+                catch (Exception closeEx)
+                {
+                    Logger.Write(closeEx);
+                }
                 if (DownloadedFile != null)
                 {
                     DownloadedFile.DownloadException = ex;
@@ -155,17 +174,23 @@ namespace FileStreaming.Download
                     else
                     {
                         //// Assumes that no more bytes means that we are done downloading
-                        if (DownloadedFile.TotalBytesProcessed == DownloadedFile.ContentLength && DownloadedFile.State == DownloadState.INPROGRESS)
+                        responseStream.Close();
+                        repo.CloseStream(DownloadedFile);
+
+                        // Without a content length (-1) the end of the stream is the end of the file.
+                        if ((DownloadedFile.TotalBytesProcessed == DownloadedFile.ContentLength || DownloadedFile.ContentLength < 0) && DownloadedFile.State == DownloadState.INPROGRESS)
                         {
-                            responseStream.Close();
-                            repo.CloseStream(DownloadedFile);
-                            
                             DownloadedFile.UpdateState(DownloadState.COMPLETE);
                         }
                         else
                         {
-                            // The response stream and the repository stream are left open here.
                             Logger.Write(EventLogEntryType.Warning, "Download progress unknown.");
+                            // A stream that ended short of its content length is a failed download.
+                            if (DownloadedFile.State == DownloadState.INPROGRESS)
+                            {
+                                DownloadedFile.DownloadException = new IOException("Download ended after " + DownloadedFile.TotalBytesProcessed + " of " + DownloadedFile.ContentLength + " bytes.");
+                                DownloadedFile.UpdateState(DownloadState.ERRORED);
+                            }
                         }
 
                         allDone.Set(); // Cleanup is complete, end thread
@@ -180,6 +205,17 @@ namespace FileStreaming.Download
             catch (Exception ex)
             {
                 Logger.Write(ex);
+                // The response, with its stream, and the repository stream opened for this download
+                // are released before the state changes.
+                try
+                {
+                    HttpResponse.Close();
+                    DownloadedFile.Repository.CloseStream(DownloadedFile);
+                }
+                catch (Exception closeEx)
+                {
+                    Logger.Write(closeEx);
+                }
                 if (DownloadedFile != null)
                 {
                     DownloadedFile.DownloadException = ex;

@@ -18,6 +18,15 @@ namespace FileStreaming.Encryption
             return GetAesManagedInstance().CreateDecryptor();
         }
 
+        /// <summary>
+        /// Encrypt and Decrypt are a first use too: a missing key and IV are made before the check.
+        /// </summary>
+        protected override void CheckKeys()
+        {
+            GetAesManagedInstance().Dispose();
+            base.CheckKeys();
+        }
+
         protected virtual AesManaged GetAesManagedInstance()
         {
             AesManaged aes = new AesManaged();

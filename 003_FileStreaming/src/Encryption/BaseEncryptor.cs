@@ -54,7 +54,7 @@ namespace FileStreaming.Encryption
             }
         }
 
-        protected void CheckKeys()
+        protected virtual void CheckKeys()
         {
             if (Key == null || Key.Length == 0)
                 throw new ArgumentNullException("Nulled Key");

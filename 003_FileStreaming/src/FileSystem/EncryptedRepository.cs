@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using Commons.Utils;
 using FileStreaming.Download;
 using FileStreaming.Encryption;
@@ -9,10 +10,13 @@ namespace FileStreaming.FileSystem
 {
     /// <summary>
     /// Stores files on disk encrypted with one encryptor instance shared by every file, so all
-    /// files share its key and IV.
+    /// files share its key; each file gets a fresh random IV, stored as its first IvLength bytes.
     /// </summary>
     public class EncryptedRepository<T> : FileSystemRepository where T : IEncryptor, new()
     {
+        // The AES block size.
+        private const int IvLength = 16;
+
         protected T KeyGenEncryptor;
         protected T GetEncryptorInstance()
         {
@@ -36,11 +40,16 @@ namespace FileStreaming.FileSystem
             EncryptedFile efile = file as EncryptedFile;
             if (efile != null)
             {
-                // The disk stream is opened first and wrapped; the caller receives the wrapper,
-                // which is also set as the file's stream.
+                // The disk stream is opened first, given the file's new IV and wrapped; the caller
+                // receives the wrapper, which is also set as the file's stream.
                 Stream rawStream = base.OpenWriteStream(guid, file);
                 efile.ActualStream = rawStream;
-                fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
+                lock (StateThreadSafety)
+                {
+                    this.KeyGenEncryptor.IV = RandomNumberGenerator.GetBytes(IvLength);
+                    rawStream.Write(this.KeyGenEncryptor.IV, 0, IvLength);
+                    fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
+                }
                 efile.UpdateFileStream(fileStream);
             }
             else
@@ -59,7 +68,12 @@ namespace FileStreaming.FileSystem
             {
                 Stream rawStream = base.CreateWriteStream(guid, file);
                 efile.ActualStream = rawStream;
-                fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
+                lock (StateThreadSafety)
+                {
+                    this.KeyGenEncryptor.IV = RandomNumberGenerator.GetBytes(IvLength);
+                    rawStream.Write(this.KeyGenEncryptor.IV, 0, IvLength);
+                    fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
+                }
                 efile.UpdateFileStream(fileStream);
             }
             else
@@ -78,9 +92,15 @@ namespace FileStreaming.FileSystem
             {
                 Stream rawStream = base.OpenReadStream(guid, file);
                 efile.ActualStream = rawStream;
-                // Reading wraps the disk stream in a decryptor built from the same shared key and
-                // IV used for writing.
-                fileStream = this.KeyGenEncryptor.GetDecryptorStream(rawStream);
+                // Reading takes the file's IV from its first bytes and wraps the rest of the disk
+                // stream in a decryptor built from it and the shared key.
+                byte[] iv = new byte[IvLength];
+                rawStream.ReadExactly(iv, 0, IvLength);
+                lock (StateThreadSafety)
+                {
+                    this.KeyGenEncryptor.IV = iv;
+                    fileStream = this.KeyGenEncryptor.GetDecryptorStream(rawStream);
+                }
                 efile.UpdateFileStream(fileStream);
             }
             else
@@ -93,7 +113,8 @@ namespace FileStreaming.FileSystem
 
         /// <summary>
         /// Closing the crypto wrapper flushes its final block and closes the disk stream under it.
-        /// Errors are logged, not rethrown, and the stream reference is always cleared.
+        /// Errors are logged and rethrown, so a file whose last block was not written is not taken
+        /// as stored; both stream references are always cleared, so a second close does nothing.
         /// </summary>
         public override void CloseStream(IDownloadedFile dFile)
         {
@@ -107,10 +128,12 @@ namespace FileStreaming.FileSystem
                 catch (Exception ex)
                 {
                     Logger.Write(ex);
+                    throw;
                 }
                 finally
                 {
                     efile.UpdateFileStream(null);
+                    efile.ActualStream = null;
                 }
             }
             else

@@ -35,9 +35,8 @@ namespace FileStreaming.FileSystem
 
         protected override Stream OpenWriteStream(Guid guid, IDownloadedFile file)
         {
-            // OpenWrite does not truncate, so shorter new content leaves the tail of older content
-            // in the file.
-            return File.OpenWrite(Path.Combine(BaseDirectoryPath, guid.ToString()));
+            // Truncated on open, so shorter new content leaves no tail of older content in the file.
+            return File.Open(Path.Combine(BaseDirectoryPath, guid.ToString()), FileMode.Create, FileAccess.Write);
         }
 
         protected override Stream CreateWriteStream(Guid guid, IDownloadedFile file)

@@ -43,21 +43,20 @@ namespace FileStreaming.Memory
 
         protected override Stream CreateWriteStream(Guid guid, IDownloadedFile file)
         {
-            // The count is read outside the lock, so two callers can both see one pooled stream
-            // and the second indexes an empty list.
-            if (MemoryStreamPool.Count > 0)
+            // The count is read under the lock too, so two callers never both take one pooled
+            // stream.
+            lock (StateThreadSafety)
             {
-                MemoryStream ms;
-                lock (StateThreadSafety)
+                if (MemoryStreamPool.Count > 0)
                 {
-                    ms = MemoryStreamPool[0];
+                    MemoryStream ms = MemoryStreamPool[0];
                     MemoryStreamPool.Remove(ms);
+                    return ms;
                 }
-                return ms;
-            }
-            else
-            {
-                return new MemoryStream();
+                else
+                {
+                    return new MemoryStream();
+                }
             }
         }
 

@@ -18,7 +18,7 @@ namespace FileStreaming.Repository
         public string Name { get; set; }
 
         /// <summary>
-        /// Reads check these maps outside the lock; only writes take StateThreadSafety.
+        /// Every read and write of these maps takes StateThreadSafety.
         /// </summary>
         private Dictionary<string, IDownloadedFile> FileById;
         private Dictionary<string, Guid> PersistenceGuid;
@@ -42,23 +42,23 @@ namespace FileStreaming.Repository
         /// </summary>
         public virtual IDownloadedFile AddFile(string id, FileModel fileModel)
         {
-            if (fileModel == null)
-            {
-                throw new ArgumentNullException("fileModel");
-            }
-            else if (FileById.ContainsKey(id))
-            {
-                return FileById[id];
-            }
-
-            // The file is built outside the lock, so two callers adding the same new id at once
-            // can both pass the check and the second Add throws.
-            IDownloadedFile file = CreateDownloadedFile(id, fileModel);
             lock (StateThreadSafety)
             {
+                if (fileModel == null)
+                {
+                    throw new ArgumentNullException("fileModel");
+                }
+                else if (FileById.ContainsKey(id))
+                {
+                    return FileById[id];
+                }
+
+                // The check and the Add share the lock, so two callers adding the same new id at
+                // once get the same file.
+                IDownloadedFile file = CreateDownloadedFile(id, fileModel);
                 FileById.Add(file.Id, file);
+                return file;
             }
-            return file;
         }
 
         protected abstract IDownloadedFile CreateDownloadedFile(string id, FileModel fileModel);
@@ -76,17 +76,17 @@ namespace FileStreaming.Repository
 
             string id = fileModel.Id.ToString(CultureInfo.InvariantCulture);
             IDownloadedFile file;
-            if (!FileById.ContainsKey(id))
+            lock (StateThreadSafety)
             {
-                file = CreateDownloadedFile(id, fileModel);
-                lock (StateThreadSafety)
+                if (!FileById.ContainsKey(id))
                 {
+                    file = CreateDownloadedFile(id, fileModel);
                     FileById.Add(file.Id, file);
                 }
-            }
-            else
-            {
-                file = FileById[id];
+                else
+                {
+                    file = FileById[id];
+                }
             }
 
             return file;
@@ -101,18 +101,19 @@ namespace FileStreaming.Repository
             Guid guid;
             Stream result = null;
 
-            if (PersistenceGuid.ContainsKey(dFile.Id))
+            // Held while the storage is opened, so two first writes at once bind one guid.
+            lock (StateThreadSafety)
             {
-                guid = PersistenceGuid[dFile.Id];
-                result = OpenWriteStream(guid, dFile);
-            }
-            else
-            {
-                guid = Guid.NewGuid();
-                result = CreateWriteStream(guid, dFile);
-
-                lock (StateThreadSafety)
+                if (PersistenceGuid.ContainsKey(dFile.Id))
                 {
+                    guid = PersistenceGuid[dFile.Id];
+                    result = OpenWriteStream(guid, dFile);
+                }
+                else
+                {
+                    guid = Guid.NewGuid();
+                    result = CreateWriteStream(guid, dFile);
+
                     PersistenceGuid.Add(dFile.Id, guid);
                 }
             }
@@ -133,10 +134,13 @@ namespace FileStreaming.Repository
         public virtual Stream OpenRead(IDownloadedFile dFile)
         {
             Stream result = null;
-            if (PersistenceGuid.ContainsKey(dFile.Id))
+            lock (StateThreadSafety)
             {
-                Guid guid = PersistenceGuid[dFile.Id];
-                result = OpenReadStream(guid, dFile);
+                if (PersistenceGuid.ContainsKey(dFile.Id))
+                {
+                    Guid guid = PersistenceGuid[dFile.Id];
+                    result = OpenReadStream(guid, dFile);
+                }
             }
 
             dFile.UpdateFileStream(result);
@@ -148,9 +152,12 @@ namespace FileStreaming.Repository
 
         public virtual IDownloadedFile FetchFile(string id)
         {
-            if (FileById.ContainsKey(id))
+            lock (StateThreadSafety)
             {
-                return FileById[id];
+                if (FileById.ContainsKey(id))
+                {
+                    return FileById[id];
+                }
             }
             return null;
         }
@@ -181,9 +188,9 @@ namespace FileStreaming.Repository
         /// </summary>
         public virtual void DeleteFile(string id)
         {
-            if (FileById.ContainsKey(id))
+            lock (StateThreadSafety)
             {
-                lock (StateThreadSafety)
+                if (FileById.ContainsKey(id))
                 {
                     FileById.Remove(id);
                     PersistenceGuid.Remove(id);
@@ -236,10 +243,12 @@ namespace FileStreaming.Repository
                 Stream toStream = OpenWrite(result);
                 Stream fromStream = OpenRead(dFile);
 
-                // The source is opened after the target, so a source with no stored content leaves
-                // fromStream null and this throws; both streams are still closed below and
-                // COMPLETE is never set.
-                fromStream.CopyTo(toStream);
+                // A source with no stored content leaves fromStream null; the target then stays
+                // empty, as the source is.
+                if (fromStream != null)
+                {
+                    fromStream.CopyTo(toStream);
+                }
             }
             finally
             {
@@ -274,12 +283,15 @@ namespace FileStreaming.Repository
                 throw new ArgumentNullException("toFile");
             }
 
-            if (PersistenceGuid.ContainsKey(fromFile.Id) && PersistenceGuid.ContainsKey(toFile.Id))
+            lock (StateThreadSafety)
             {
-                Guid buffer = PersistenceGuid[fromFile.Id];
-                Guid toGuid = PersistenceGuid[toFile.Id];
-                PersistenceGuid[fromFile.Id] = toGuid;
-                PersistenceGuid[toFile.Id] = buffer;
+                if (PersistenceGuid.ContainsKey(fromFile.Id) && PersistenceGuid.ContainsKey(toFile.Id))
+                {
+                    Guid buffer = PersistenceGuid[fromFile.Id];
+                    Guid toGuid = PersistenceGuid[toFile.Id];
+                    PersistenceGuid[fromFile.Id] = toGuid;
+                    PersistenceGuid[toFile.Id] = buffer;
+                }
             }
         }
     }
