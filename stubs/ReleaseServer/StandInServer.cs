@@ -3,11 +3,13 @@
 // URLs it hands out. Replies use the element names of GaldeNix's data classes.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using System.Web;
 using System.Xml.Linq;
 
 namespace ReleaseServer
@@ -98,7 +100,9 @@ namespace ReleaseServer
                 case "POST auth/station":
                     return Confirm(request, parameter, request.QueryString["text"]);
                 case "POST auth/login":
-                    return Login(request.QueryString["email"], request.QueryString["password"], response);
+                    // The credentials come form-encoded in the body.
+                    NameValueCollection form = FormOf(request);
+                    return Login(form["email"], form["password"], response);
                 case "POST auth/logout":
                     return Logout(request, request.QueryString["reason"]);
                 case "GET job/open":
@@ -425,6 +429,17 @@ namespace ReleaseServer
                 body == null ? null : new XElement("body", body));
             int httpStatus = code == 0 ? 200 : code == 3 ? 500 : code == 7 ? 404 : code == 12 || code == 14 ? 401 : 403;
             return new Reply(httpStatus, "application/xml; charset=utf-8", Encoding.UTF8.GetBytes(response.ToString(SaveOptions.DisableFormatting))) { Code = code };
+        }
+
+        /// <summary>
+        /// The form-encoded parameters of the request body
+        /// </summary>
+        private static NameValueCollection FormOf(HttpListenerRequest request)
+        {
+            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
+            {
+                return HttpUtility.ParseQueryString(reader.ReadToEnd());
+            }
         }
 
         private static string CookieOf(HttpListenerRequest request, string name)

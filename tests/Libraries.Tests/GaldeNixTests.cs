@@ -123,6 +123,32 @@ namespace Libraries.Tests
             }
         }
 
+        [Fact]
+        public void OperatorLogin_SendsCredentialsInBody_NotInUrl()
+        {
+            string body = null;
+            using (var server = new Loopback(c => { body = new StreamReader(c.Request.InputStream).ReadToEnd(); c.Response.AppendCookie(new System.Net.Cookie("ePrintOperatorSession", "OP"));
+                return System.Text.Encoding.UTF8.GetBytes("<response><header><status><code>0</code></status></header></response>"); }))
+            {
+                var login = new OperatorLogin { BaseUrl = server.Url, EMail = "op@example.com", Password = "p&w 1" };
+                login.DoAction();
+
+                Assert.Equal("POST /auth/login/", server.Requests.Single());
+                Assert.Equal("email=op%40example.com&password=p%26w+1", body);
+                Assert.Equal("OP", login.SessionID);
+            }
+        }
+
+        [Fact]
+        public void OperatorLogout_WithoutReason_SendsActiveLogout()
+        {
+            using (var server = new Loopback("<response><header><status><code>0</code></status></header></response>"))
+            {
+                new OperatorLogout { BaseUrl = server.Url }.DoAction();
+                Assert.Equal("POST /auth/logout/?reason=0", server.Requests.Single());
+            }
+        }
+
         [Theory]
         [InlineData(201, false, false, "Transaction was successful and requested entity was successfully created.")]
         [InlineData(503, false, true, "HTTP Code 503 :Service is up and running but suspended, not offering any transaction.")]

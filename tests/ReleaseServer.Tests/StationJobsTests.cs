@@ -120,6 +120,53 @@ namespace ReleaseServer.Tests
         }
 
         [Fact]
+        public void CheckStationStatus_ReturnsExpiryReply_WhenRetryGetsNoOperatorSession()
+        {
+            // A server that reports every operator session expired and issues none.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            SettingModel s = Settings;
+            string baseUrl = s.BaseUrl;
+            int requests = 0;
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add(url + "/");
+                server.Start();
+                byte[] reply = System.Text.Encoding.UTF8.GetBytes("<response><header><status><code>7</code><message>Operator session expired</message></status></header></response>");
+                System.Threading.Tasks.Task.Run(() => { try { while (true) { HttpListenerContext c = server.GetContext(); requests++; c.Response.StatusCode = 404; c.Response.OutputStream.Write(reply, 0, reply.Length); c.Response.Close(); } } catch { } });
+                try
+                {
+                    s.BaseUrl = url;
+                    s.Cookies["ePrintStationTag"] = "STATION-FRONTDESK";
+                    s.Cookies["ePrintOperatorSession"] = "expired";
+                    Assert.Equal(StatusCodeEnum.INVALID_REQUEST, Code(station.CheckStationStatus()));
+                    Assert.Equal(2, requests);
+                }
+                finally { s.BaseUrl = baseUrl; InfraFactory.CreateInstance<ISettingInfra>().Save(s); }
+            }
+        }
+
+        [Fact]
+        public void ActivationConfirm_WithoutServer_KeepsStationCookies()
+        {
+            ActivateReadyStation();
+            SettingModel s = Settings;
+            string baseUrl = s.BaseUrl;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            s.BaseUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port; // nothing listens there
+            probe.Stop();
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => station.ActivationConfirm(true, string.Empty));
+                Assert.Equal("STATION-FRONTDESK", Settings.Cookies["ePrintStationTag"]);
+            }
+            finally { s.BaseUrl = baseUrl; InfraFactory.CreateInstance<ISettingInfra>().Save(s); }
+        }
+
+        [Fact]
         public void Operator_LoginOpensReleases_UntilLogout()
         {
             ResponseModel bad = op.Login(Email, "wrong");

@@ -16,7 +16,8 @@ namespace GaldeNix.action
             : base("POST", RELATIVEURL)
         {
             setParameter(PARAM_STATION, "Mandatory: acceptance flag (0: don´t agree, 1: agree");
-            setParameter(PARAM_TEXT, "Optional: text for non-agreement");
+            // Optional: text for non-agreement. An empty value is not sent.
+            setParameter(PARAM_TEXT, String.Empty);
         }
 
         public ConfirmActivation(int accepted, String text)

@@ -15,7 +15,8 @@ namespace GaldeNix.action
         {
             setParameter(PARAM_EMAIL, "Mandatory: e-mail (login user)");
             setParameter(PARAM_PASSWORD, "Mandatory: password");
-            setParameter(PARAM_ACTIVATION, "Optional: activation code");
+            // Optional: activation code. An empty value is not sent.
+            setParameter(PARAM_ACTIVATION, String.Empty);
         }
 
         public string EMail { get { return this.getParameter(PARAM_EMAIL); } set { this.setParameter(PARAM_EMAIL, value); } }
@@ -32,7 +33,10 @@ namespace GaldeNix.action
             this.PathParametersNames = new String[] { };
 
             //Hard code. Subset of parameters that also have to be rendered in the query of the url
-            this.QueryParametersNames = new String[] { PARAM_EMAIL, PARAM_PASSWORD, PARAM_ACTIVATION };
+            this.QueryParametersNames = new String[] { };
+
+            //Hard code. Subset of parameters sent form-encoded in the request body, so the credentials stay out of the url
+            this.BodyParametersNames = new String[] { PARAM_EMAIL, PARAM_PASSWORD, PARAM_ACTIVATION };
         }
 
         protected override void EvaluateResponse()

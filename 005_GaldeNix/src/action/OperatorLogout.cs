@@ -10,7 +10,8 @@ namespace GaldeNix.action
 
         public OperatorLogout() : base("POST", RELATIVEURL)
         {
-            setParameter(PARAM_REASON, "Optional: 0 (default if not present) active logout, 1 window closed");
+            // Optional: 0 (default if not present) active logout, 1 window closed
+            setParameter(PARAM_REASON, "0");
         }
 
         public string Reason { get { return this.getParameter(PARAM_REASON); } set { this.setParameter(PARAM_REASON, value); } }

@@ -137,6 +137,23 @@ namespace GaldeNix.action
             }
         }
 
+        /* All parameters that must be sent form-encoded in the body of the request, not in any order */
+        public Dictionary<String, String> BodyParameters
+        {
+            get
+            {
+                Dictionary<String, String> bodyParameters = new Dictionary<string, string>();
+                foreach (String name in this.BodyParametersNames)
+                {
+                    if (this.Parameters.ContainsKey(name))
+                    {
+                        bodyParameters.Add(name, this.Parameters[name]);
+                    }
+                }
+                return bodyParameters;
+            }
+        }
+
         /* All parameters are placed in the path of the request in the given appearance order.
          * This is for actions that use only path parameters (just in a few of them) */
         public Boolean AllParametersInPath { get; set; }
@@ -189,6 +206,9 @@ namespace GaldeNix.action
 
         /* Just that subset of parameters that conform the clean path of the action, including id of the job, SessionId, etc. In the required order. */
         public String[] PathParametersNames { get; protected set; }
+
+        /* The parameters that are sent in the body of the request, out of the URL (none unless the action sets them) */
+        public String[] BodyParametersNames { get; protected set; }
         #endregion
 
         #region "Describes the staes and decoding facility"
@@ -238,6 +258,7 @@ namespace GaldeNix.action
             this.ResponseFormat = RESPONSE_FORMAT_XML;
             this.UseUrlScoping = false;
             this.AllParametersInPath = false;
+            this.BodyParametersNames = new String[] { };
         }
         
         //Calls the abstract method that subclasses must implement. That way, all the work
@@ -302,7 +323,8 @@ namespace GaldeNix.action
             int find = 0;
 
             String tl = inStr.Replace("\n", "");
-            tl = tl.Replace(" ", "");
+            // Only the white space between tags is taken out, so the values keep their spaces.
+            tl = System.Text.RegularExpressions.Regex.Replace(tl, @">\s+<", "><");
             try
             {
                 indexS = tl.IndexOf("<directory><key>");
@@ -311,17 +333,26 @@ namespace GaldeNix.action
                 indexPB = tl.IndexOf("PriceBW\"><value>");
                 indexPC = tl.IndexOf("PriceColor\"><value>");
 
-                Partner = tl.Substring(indexS + 16);
-                find = Partner.IndexOf("<");
-                Partner = Partner.Substring(0, find);
+                if (indexS != -1)
+                {
+                    Partner = tl.Substring(indexS + 16);
+                    find = Partner.IndexOf("<");
+                    Partner = Partner.Substring(0, find);
+                }
 
-                StationName = tl.Substring(indexE + 15);
-                find = StationName.IndexOf("<");
-                StationName = StationName.Substring(0, find);
+                if (indexE != -1)
+                {
+                    StationName = tl.Substring(indexE + 15);
+                    find = StationName.IndexOf("<");
+                    StationName = StationName.Substring(0, find);
+                }
 
-                StationTag = tl.Substring(indexT + 12);
-                find = StationTag.IndexOf("<");
-                StationTag = StationTag.Substring(0, find);
+                if (indexT != -1)
+                {
+                    StationTag = tl.Substring(indexT + 12);
+                    find = StationTag.IndexOf("<");
+                    StationTag = StationTag.Substring(0, find);
+                }
 
                 if (indexPB != -1)
                 {
@@ -446,7 +477,7 @@ namespace GaldeNix.action
         private void setCultureHeader() {
             if (String.IsNullOrEmpty(this.Culture)) return;
 
-            if (this.Headers != null) this.Headers.Add(REQUESTHEADER_LANGUAGE, this.Culture);
+            if (this.Headers != null) this.Headers[REQUESTHEADER_LANGUAGE] = this.Culture;
             else this.Headers = new System.Collections.Generic.Dictionary<string, string>() { { REQUESTHEADER_LANGUAGE, this.Culture } };
         }
         
@@ -462,7 +493,8 @@ namespace GaldeNix.action
                   BaseUrl = this.ActionUrl,
                   Headers = this.Headers,
                   Cookies = this.Cookies,
-                  Parameters = this.AllParametersInPath ? this.Parameters : this.QueryParameters 
+                  Parameters = this.AllParametersInPath ? this.Parameters : this.QueryParameters,
+                  BodyParameters = this.BodyParameters
             };
 
             if (this.WebProxy != null && this.WebProxy.Length > 0)

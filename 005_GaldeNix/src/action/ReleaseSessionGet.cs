@@ -50,7 +50,7 @@ namespace GaldeNix.action
         {
             get
             {
-                if (this.JobRelease == null) return null;
+                if (this.JobRelease == null || this.JobRelease.Documents == null || this.JobRelease.Documents.Document == null) return null;
 
                 List<JobReleaseDocumentFile> files = new List<JobReleaseDocumentFile>();
                 foreach (JobReleaseDocument doc in this.JobRelease.Documents.Document)

@@ -28,7 +28,7 @@ namespace GaldeNix.action
             : this()
         {
             this.ReleaseCode = code;
-            this.Timestamp = DateTime.Now.ToLongDateString().ToString();
+            this.Timestamp = DateTime.Now.ToString("o", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public ReleaseSessionOpen(String code, String user)
@@ -61,7 +61,7 @@ namespace GaldeNix.action
         { 
             get 
             {
-                if (this.JobRelease == null) return null;
+                if (this.JobRelease == null || this.JobRelease.Documents == null || this.JobRelease.Documents.Document == null) return null;
 
                 List<JobReleaseDocumentFile> files = new List<JobReleaseDocumentFile>();
                 foreach (JobReleaseDocument doc in this.JobRelease.Documents.Document)

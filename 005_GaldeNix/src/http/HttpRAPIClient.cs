@@ -49,6 +49,11 @@ namespace GaldeNix.http
 
         public Dictionary<string, string> Headers { get; set; }
         public Dictionary<string, string> Parameters { get; set; }
+        /// <summary>
+        /// Sent form-encoded in the request body, not in the URL. Entries with null or empty values
+        /// are skipped.
+        /// </summary>
+        public Dictionary<string, string> BodyParameters { get; set; }
         public IDictionary<string, string> Cookies { get; set; }
 
         public string ParameterType
@@ -142,6 +147,21 @@ namespace GaldeNix.http
             return UrlInUse;
         }
 
+        private void SetupHttpBody()
+        {
+            // Called just before GetResponse, after the request's other settings are made.
+            if (HttpWebRequest != null && BodyParameters != null && BodyParameters.Count > 0)
+            {
+                byte[] body = Encoding.UTF8.GetBytes(AppendParametersToUrl(string.Empty, BodyParameters, "=", "&", string.Empty));
+                HttpWebRequest.ContentType = "application/x-www-form-urlencoded";
+                HttpWebRequest.ContentLength = body.Length;
+                using (Stream stream = HttpWebRequest.GetRequestStream())
+                {
+                    stream.Write(body, 0, body.Length);
+                }
+            }
+        }
+
         private CookieContainer SetupCookies()
         {
             var container = new CookieContainer();
@@ -180,6 +200,7 @@ namespace GaldeNix.http
                 // read back below.
                 HttpWebRequest.CookieContainer = container;
                 HttpWebRequest.AllowAutoRedirect = allowAutoRedirect;
+                SetupHttpBody();
                 httpWebResponse = HttpWebRequest.GetResponse() as HttpWebResponse;
 
             }
@@ -197,12 +218,14 @@ namespace GaldeNix.http
                     //Redirection?
                     if ((int)httpWebResponse.StatusCode >= 300 &&
                         (int)httpWebResponse.StatusCode <= 399 &&
-                        httpWebResponse.Headers.Count > 0)
+                        httpWebResponse.Headers[HttpResponseHeader.Location] != null)
                     {
-                        // On a 3xx, BaseUrl is replaced for good with the Location value, and the
-                        // call is retried with auto-redirect off. Later calls on this client also
-                        // use the new URL. The same Parameters are appended again to the new URL.
+                        // On a 3xx with a Location, BaseUrl is replaced for good with the Location
+                        // value, and the call is retried with auto-redirect off. Later calls on this
+                        // client also use the new URL. The same Parameters are appended again to the
+                        // new URL. A 3xx without a Location is returned like other error responses.
                         BaseUrl = httpWebResponse.Headers[HttpResponseHeader.Location];
+                        httpWebResponse.Close();
                         return DoRequest(false);
                     }
                 }
@@ -219,8 +242,13 @@ namespace GaldeNix.http
             reader = new StreamReader(httpWebResponse != null? httpWebResponse.GetResponseStream() : null,
                 Encoding.UTF8);
             // Non-redirect HTTP error responses such as 4xx or 5xx fall through to here, so their
-            // body is returned with the error status code and no exception.
-            return new HttpRAPIResponse((int)httpWebResponse.StatusCode, reader.ReadToEnd(), cookies, null);
+            // body is returned with the error status code and no exception. The response is closed
+            // once read.
+            using (httpWebResponse)
+            using (reader)
+            {
+                return new HttpRAPIResponse((int)httpWebResponse.StatusCode, reader.ReadToEnd(), cookies, null);
+            }
         }
     }
     

@@ -32,8 +32,10 @@ namespace GaldeNix.Facade.Impl
       loginAction.Culture = settings.Culture;
       loginAction.Cookies = settings.Cookies;
       loginAction.DoAction();
-      // Whatever cookies the login returns replace the stored set.
-      settings.Cookies = loginAction.ReceivedCookies;
+      // Whatever cookies the login returns replace the stored set; none come back when the server
+      // was not reached.
+      if (loginAction.ReceivedCookies != null)
+      {settings.Cookies = loginAction.ReceivedCookies; }
       _settingsBusiness.Save(settings);
 
       return GaldeNix.Facade.Mapping.Mapper.Map(loginAction);

@@ -22,7 +22,8 @@ namespace GaldeNix.Facade.Impl
 
       // A retry is tried only when the station and operator cookies were both sent. First the
       // status is checked again without the operator session. If that still reports expiry, the
-      // operator session issued by that second call is sent on a third call.
+      // operator session issued by that second call is sent on a third call; when it issued none,
+      // the second call's reply is returned.
       if (checkStationStatus.ErrorCode == OperatorSessionExpiredErrorCode && checkStationStatus.Cookies.ContainsKey("ePrintStationTag") && checkStationStatus.Cookies.ContainsKey("ePrintOperatorSession"))
       {
         checkStationStatus = CreateStationCheckStatusAction(settings);
@@ -30,9 +31,8 @@ namespace GaldeNix.Facade.Impl
         // the cookie from the settings that are saved later.
         checkStationStatus.Cookies.Remove("ePrintOperatorSession");
         checkStationStatus.DoAction();
-        // The indexer throws KeyNotFoundException if the retry returns no operator session cookie.
-        string newOperatorSession = checkStationStatus.ReceivedCookies["ePrintOperatorSession"];
-        if (checkStationStatus.ErrorCode == OperatorSessionExpiredErrorCode)
+        string newOperatorSession;
+        if (checkStationStatus.ErrorCode == OperatorSessionExpiredErrorCode && checkStationStatus.ReceivedCookies.TryGetValue("ePrintOperatorSession", out newOperatorSession))
         {
           checkStationStatus = CreateStationCheckStatusAction(settings);
           checkStationStatus.Cookies["ePrintOperatorSession"] = newOperatorSession;
@@ -84,7 +84,8 @@ namespace GaldeNix.Facade.Impl
       activateStation.Cookies = settings.Cookies;
       activateStation.DoAction();
 
-      settings.Cookies = activateStation.ReceivedCookies;
+      if (activateStation.ReceivedCookies != null)
+      {settings.Cookies = activateStation.ReceivedCookies; }
       if (activateStation.Partner != null)
       {
         settings.Partner = activateStation.Partner;
@@ -119,7 +120,9 @@ namespace GaldeNix.Facade.Impl
       operatorLogin.Culture = settings.Culture;
       operatorLogin.Cookies = settings.Cookies;
       operatorLogin.DoAction();
-      settings.Cookies = operatorLogin.ReceivedCookies;
+      // The stored cookies are replaced only when the server was reached.
+      if (operatorLogin.ReceivedCookies != null)
+      {settings.Cookies = operatorLogin.ReceivedCookies; }
       _settingsBusiness.Save(settings);
 
       return GaldeNix.Facade.Mapping.Mapper.Map(operatorLogin);

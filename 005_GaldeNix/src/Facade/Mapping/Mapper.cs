@@ -5,6 +5,7 @@ using GaldeNix.data.jobrelease;
 using GaldeNix.data.session;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GaldeNix.Facade.Mapping
 {
@@ -22,7 +23,8 @@ namespace GaldeNix.Facade.Mapping
       Model.ResponseModel response = new Model.ResponseModel();
       data.Response originalResponse = action.ReceivedReleaseAPIResponse;
       response.Url = action.ActionUrl;
-      response.Parameters = action.Parameters;
+      // The password is left out: callers log these parameters.
+      response.Parameters = action.Parameters.Where(p => p.Key != OperatorLogin.PARAM_PASSWORD).ToDictionary(p => p.Key, p => p.Value);
 
       // Header is read without a null check, so a reply with a null Header throws here. Only
       // Status is guarded.
@@ -83,13 +85,14 @@ namespace GaldeNix.Facade.Mapping
     }
 
     /// <summary>
-    /// Returns null, not an empty list, when documents are absent. Null entries are skipped. The
-    /// status is parsed without regard to case, and an unknown status text makes Enum.Parse throw.
+    /// Returns null, not an empty list, when documents or their list are absent. Null entries are
+    /// skipped. The status is parsed without regard to case, and an unknown status text makes
+    /// Enum.Parse throw.
     /// </summary>
     private static IEnumerable<Model.JobRelease.DocumentModel> Map(JobReleaseDocuments jrdocuments)
     {
       List<Model.JobRelease.DocumentModel> jrDocModel = null;
-      if (jrdocuments != null)
+      if (jrdocuments != null && jrdocuments.Document != null)
       {
         jrDocModel = new List<Model.JobRelease.DocumentModel>();
         foreach (JobReleaseDocument document in jrdocuments.Document)
