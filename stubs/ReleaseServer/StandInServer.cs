@@ -415,7 +415,7 @@ namespace ReleaseServer
         /// <summary>
         /// The response envelope: header status (code, severity, message, optionalmessage) and the
         /// body. Written unformatted: ReleaseAction.ParseOutPartner reads the raw text with only
-        /// spaces and line feeds taken out.
+        /// line feeds and the white space between tags taken out.
         /// </summary>
         private static Reply Answer(int code, string message, string optional = null, XElement body = null)
         {
