@@ -312,7 +312,7 @@ namespace ObroTra.View
         /// </returns>
         public Decimal CalulatePrintCost()
         {
-            // Totals DocCost for every document whose notSelected is false, then adds the
+            // Totals DocCost for every document that is selected and not unchecked, then adds the
             // transaction fee, with null counting as 0. Pages are copies times pages. For example,
             // 2 copies of 3 pages plus 1 copy of 5 pages gives 11 pages. With DocCost 1.20 and
             // 0.80 and a fee of 0.50, print is 2.00 and the total is 2.50.
@@ -323,7 +323,7 @@ namespace ObroTra.View
             int grandTotalPages = 0;
             foreach (BaseCardControlViewModel doc in documentList)
             {
-                if (doc.notSelected) continue;
+                if (doc.notSelected || !doc.Selected) continue;
                 documentsCost += doc.DocCost;
                 grandTotalPages += doc.NumberCopy * doc.NumberOfPages;
             }
@@ -354,7 +354,7 @@ namespace ObroTra.View
 
             foreach (BaseCardControlViewModel doc in documentList)
             {
-                if (doc.notSelected) continue;
+                if (doc.notSelected || !doc.Selected) continue;
                 amountPages = doc.NumberOfPages;
                 totalPages += amountPages;
             }

@@ -350,6 +350,13 @@ namespace ObroTra.View
                 // done.
                 MainView.Dispatcher.Invoke((Action)delegate
                 {
+                    // The range editor belongs to the page being left, so it is hidden first, as
+                    // the alert and blocking screens do.
+                    if (RangeSelectionEditView.Instance != null && RangeSelectionEditView.Instance.IsVisible)
+                    {
+                        RangeSelectionEditView.Instance.Hide();
+                    }
+
                     if (isCheckStatus)
                     {
                         switch (FacadeFactory.CreateInstance<IStationFacade>().CheckStationStatus().Header.Status.Code)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -260,16 +261,20 @@ namespace ObroTra.View.Controls
             BaseCardControlViewModel vm = DataContext as BaseCardControlViewModel;
             PrintSettingsModel.Copies = NumberCopy.Text;
             // The typed text always goes to PrintSettingsModel.Copies. The view model takes it
-            // only while its count is 1; otherwise the text turns orange.
+            // when it is a whole number, so the box and the printed copies agree; an empty box or
+            // any other text leaves the count as it is. Text that arrives while the count is not 1
+            // turns orange.
+            bool isNumber = int.TryParse(NumberCopy.Text, NumberStyles.None, CultureInfo.InvariantCulture, out int copies);
             if (vm != null && vm.NumberCopy == 1)
             {
-                // An empty box or a non-digit leaves the count as it is.
-                if (int.TryParse(NumberCopy.Text, out int copies))
+                if (isNumber)
                     vm.NumberCopy = copies;
             }
             else
             {
                 NumberCopy.Foreground = _borderBrushOrange;
+                if (vm != null && isNumber)
+                    vm.NumberCopy = copies;
             }
 
         }
