@@ -91,7 +91,7 @@ namespace Libraries.Tests
             {
                 var (file, error) = Download(repo, source.Url + "/files/7");
                 Assert.Null(error);
-                Assert.Equal(DownloadState.COMPLETE, file.State);
+                Assert.Equal((DownloadState.COMPLETE, 0), (file.State, file.ProgressPct));
                 Assert.Equal(Payload, ReadBack(repo, file));
             }
         }

@@ -102,10 +102,13 @@ namespace FileStreaming.Download
             #region ProgressChange
             lock (StateThreadSafety)
             {
-                // For 512 of 2048 bytes this gives 0.25, so 25. A ContentLength of zero divides to
-                // infinity or NaN, and Convert.ToInt32 then throws OverflowException.
-                double progressPct = (Convert.ToDouble(this.TotalBytesProcessed) / Convert.ToDouble(this.ContentLength));
-                ProgressPct = Convert.ToInt32(progressPct * 100.0);
+                // For 512 of 2048 bytes this gives 0.25, so 25. Without a content length (-1) or
+                // with zero no share can be given, and ProgressPct stays as it is.
+                if (this.ContentLength > 0)
+                {
+                    double progressPct = (Convert.ToDouble(this.TotalBytesProcessed) / Convert.ToDouble(this.ContentLength));
+                    ProgressPct = Convert.ToInt32(progressPct * 100.0);
+                }
             }
             if (DownloadProgressChanged != null)
             {
