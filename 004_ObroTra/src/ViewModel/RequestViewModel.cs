@@ -215,10 +215,11 @@ namespace ObroTra.ViewModel
         {
             Model.ResponseModel response;
             response = FacadeFactory.CreateInstance<IStationFacade>().CheckStationStatus();
-            // The code is sent only from a ready station; any other station status is validated
-            // below like a refused release. Separators are stripped before sending, so "1234 5678"
-            // goes out as "12345678".
-            if (response.Header.Status.Code == StatusCodeEnum.OK)
+            // The code is sent only from a ready station, or after code 7, which StationFacade takes
+            // for an expired operator session and has already retried, so the release reply decides;
+            // any other station status is validated below like a refused release. Separators are
+            // stripped before sending, so "1234 5678" goes out as "12345678".
+            if (response.Header.Status.Code == StatusCodeEnum.OK || response.Header.Status.Code == StatusCodeEnum.INVALID_REQUEST)
                 response = FacadeFactory.CreateInstance<IReleaseFacade>().ReleaseJob(ReleaseCode.Replace(SeparatorCode, string.Empty));
 
             if (ValidateResponse(response))

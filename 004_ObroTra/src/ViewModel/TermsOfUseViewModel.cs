@@ -274,15 +274,16 @@ namespace ObroTra.ViewModel
         public void ProcessDisagree()
         {
             // The response is not inspected. Cookies are cleared and activation is shown whatever
-            // status comes back. Exceptions are not caught here: the loading worker shows them, and
+            // status comes back. Exceptions are not handled here: the loading worker shows them, and
             // the buttons come back so the answer can be sent again.
             try
             {
                 StationBO.ActivationConfirm(false, string.Empty);
             }
-            finally
+            catch
             {
                 EnableButtons = true;
+                throw;
             }
             ISettingInfra infra = InfraFactory.CreateInstance<ISettingInfra>();
             var setting = infra.Load();

@@ -631,7 +631,7 @@ namespace ObroTra.ViewModel.Controls
                 {
                     // Both end states count as finished and the load-completed listeners are told.
                     // A complete thumbnail is decoded in full from the repository stream, which is
-                    // then closed; a failed one shows the broken icon.
+                    // then handed back to the repository; a failed one shows the broken icon.
                     case DownloadState.COMPLETE:
                         TextThumbLoading = string.Empty;
                         stream = file.Repository.OpenRead(file);
@@ -664,14 +664,6 @@ namespace ObroTra.ViewModel.Controls
             // After a revert, Previous is rebuilt from the original under the ".Previous" key, so
             // the next revert has a copy to swap with.
             PreviousFile = repository.CopyFile(OriginalFile, OriginalFile.Id + ".Previous");
-            // The thumbnails are reverted alongside, as MoveCurrentToPrevious swapped them.
-            if (CurrentThumbFile != null)
-            {
-                repository = CurrentThumbFile.Repository;
-                repository.SwapFile(CurrentThumbFile, PreviousThumbFile);
-                repository.DeleteFile(PreviousThumbFile);
-                PreviousThumbFile = repository.CopyFile(OriginalThumbFile, OriginalThumbFile.Id + ".Previous");
-            }
         }
 
         protected void OnDoLoadCompleted()
