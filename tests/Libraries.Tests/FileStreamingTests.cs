@@ -96,6 +96,18 @@ namespace Libraries.Tests
             }
         }
 
+        [Fact]
+        public void DownloadQueue_StoresLargeFile()
+        {
+            // Loopback delivers faster than the 1 KB reads take it, so many reads complete at once.
+            IDownloadRepository repo = NewRepository("filesystem");
+            using (var source = new Loopback(c => new byte[64 * 1024 * 1024]))
+            {
+                var (file, error) = Download(repo, source.Url + "/files/7");
+                Assert.Equal((null, DownloadState.COMPLETE, 100), (error, file.State, file.ProgressPct));
+            }
+        }
+
         [Theory]
         [InlineData("memory")]
         [InlineData("filesystem")]

@@ -168,8 +168,16 @@ namespace FileStreaming.Download
                         // data from a previous chunk.
                         repo.WriteBufferToStream(DownloadedFile, bytesRead);
 
-                        // Continue reading more data from network
-                        responseStream.BeginRead(DownloadedFile.BufferRead, 0, DownloadedFile.BufferSize, ReadCallBack, DownloadedFile);
+                        // Continue reading more data from network. A read that completes at once
+                        // calls back on this stack, so it is handled on the thread pool instead and
+                        // the stack does not grow with each chunk.
+                        responseStream.BeginRead(DownloadedFile.BufferRead, 0, DownloadedFile.BufferSize, result =>
+                        {
+                            if (result.CompletedSynchronously)
+                                ThreadPool.QueueUserWorkItem(_ => ReadCallBack(result));
+                            else
+                                ReadCallBack(result);
+                        }, DownloadedFile);
                     }
                     else
                     {
