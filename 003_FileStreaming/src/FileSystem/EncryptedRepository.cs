@@ -34,6 +34,20 @@ namespace FileStreaming.FileSystem
             return new EncryptedFile(id, this, fileModel);
         }
 
+        /// <summary>
+        /// Writes a fresh random IV at the start of the disk stream and wraps the stream in an
+        /// encryptor built from it and the shared key.
+        /// </summary>
+        private Stream EncryptWithNewIV(Stream rawStream)
+        {
+            lock (StateThreadSafety)
+            {
+                this.KeyGenEncryptor.IV = RandomNumberGenerator.GetBytes(IvLength);
+                rawStream.Write(this.KeyGenEncryptor.IV, 0, IvLength);
+                return this.KeyGenEncryptor.GetEncryptorStream(rawStream);
+            }
+        }
+
         protected override Stream OpenWriteStream(Guid guid, IDownloadedFile file)
         {
             Stream fileStream;
@@ -44,12 +58,7 @@ namespace FileStreaming.FileSystem
                 // receives the wrapper, which is also set as the file's stream.
                 Stream rawStream = base.OpenWriteStream(guid, file);
                 efile.ActualStream = rawStream;
-                lock (StateThreadSafety)
-                {
-                    this.KeyGenEncryptor.IV = RandomNumberGenerator.GetBytes(IvLength);
-                    rawStream.Write(this.KeyGenEncryptor.IV, 0, IvLength);
-                    fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
-                }
+                fileStream = EncryptWithNewIV(rawStream);
                 efile.UpdateFileStream(fileStream);
             }
             else
@@ -68,12 +77,7 @@ namespace FileStreaming.FileSystem
             {
                 Stream rawStream = base.CreateWriteStream(guid, file);
                 efile.ActualStream = rawStream;
-                lock (StateThreadSafety)
-                {
-                    this.KeyGenEncryptor.IV = RandomNumberGenerator.GetBytes(IvLength);
-                    rawStream.Write(this.KeyGenEncryptor.IV, 0, IvLength);
-                    fileStream = this.KeyGenEncryptor.GetEncryptorStream(rawStream);
-                }
+                fileStream = EncryptWithNewIV(rawStream);
                 efile.UpdateFileStream(fileStream);
             }
             else
